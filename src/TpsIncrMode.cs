@@ -2,7 +2,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 	using System;
 	using DRAVEVIO.Robotics.Tps.Resources;
 	using DRAVEVIO.Robotics.Dcl;
-	using TpsExecute;
 	using System.Drawing;
 	using System.Windows.Forms;
 	using DRAVEVIO.Robotics.Controllers.Messaging;

@@ -178,7 +178,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				// The step list is filled only in double mode, where the panel is wide enough to
 				// show it.
-				if (Mode == TpsQuickFormModes.Double)
+				if (Mode == TpsQuickFormModes.Large)
 				{
 					_UpdateGui(GuiMode.NormalMode);
 				}
@@ -961,7 +961,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				LeftCaption = _tpsRM.GetString("QUICKSE_TXT_INCMECHUNIT") + _dclJogging.ActiveMechUnit.Name;
 				RightCaption = _tpsRM.GetString("QUICKSE_TXT_INCMODE");
 
-				if (Mode == TpsQuickFormModes.Double)
+				if (Mode == TpsQuickFormModes.Large)
 				{
 					CmdHalfOrDoubleText = _tpsRM.GetString("QUICKSE_TXT_INCHIDE");
 				}
@@ -1238,7 +1238,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				if (_dclJogging != null)
 				{
 					redrawLine(_dclJogging.ActiveIncrement);
-					if (Mode == TpsQuickFormModes.Double)
+					if (Mode == TpsQuickFormModes.Large)
 					{
 						_UpdateGui(GuiMode.NormalMode);
 					}
@@ -1268,7 +1268,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			{
 				// The grid is refreshed only while the form is hidden and open in double mode.
 				// While it is shown, a rebuild would throw away a number entry in progress.
-				if (!Visible && _dclJogging != null && Mode == TpsQuickFormModes.Double)
+				if (!Visible && _dclJogging != null && Mode == TpsQuickFormModes.Large)
 				{
 					_UpdateGui(GuiMode.NormalMode);
 				}
@@ -1302,7 +1302,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// mechanical-unit data changes are ignored.
 				if (dataArgs != null && !Visible && _dclJogging != null
 					&& dataArgs.Reason == MechanicalUnitDataChangeReason.UserDefIncStepSize
-					&& Mode == TpsQuickFormModes.Double)
+					&& Mode == TpsQuickFormModes.Large)
 				{
 					_UpdateGui(GuiMode.NormalMode);
 				}
@@ -1326,7 +1326,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// was created.
 				_dclJogging.ActiveIncrement = (IncrementalModeType)button.Tag;
 
-				if (Mode == TpsQuickFormModes.Double)
+				if (Mode == TpsQuickFormModes.Large)
 				{
 					_UpdateGui(GuiMode.NormalMode);
 				}
@@ -1367,7 +1367,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			try
 			{
 				base.OnHalfOrDoubleClick(sender, e);
-				if (Mode == TpsQuickFormModes.Double)
+				if (Mode == TpsQuickFormModes.Large)
 				{
 					CmdHalfOrDoubleText = _tpsRM.GetString("QUICKSE_TXT_INCHIDE");
 					_UpdateGui(GuiMode.NormalMode);

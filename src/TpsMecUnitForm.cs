@@ -812,9 +812,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 		}
 
+		/// <summary>
+		/// Takes the open dialog off the form; the enabled states saved in ShowDialog count the
+		/// form's controls without it.
+		/// </summary>
 		private void CloseDialog()
 		{
-
+			if (this._tpsUserControlActiveDialog != null)
+			{
+				this.Controls.Remove(this._tpsUserControlActiveDialog);
+			}
 		}
 
 		private bool DialogIsOpen

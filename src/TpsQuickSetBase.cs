@@ -141,6 +141,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     /// </summary>
     protected const int LARGE_WIDTH = 570;
     protected const int SMALL_WIDTH = 250;
+    // Width of one column, and x where the right column starts in the Large layout.
+    protected const int Width_Col = SMALL_WIDTH;
+    protected const int Width_QuickSetSmall = LARGE_WIDTH - SMALL_WIDTH;
     private TpsQuickFormModes _mode = TpsQuickFormModes.Small;
     protected Label _lblLeftCaption = null;
     protected Label _lblRightCaption = null;

@@ -5,8 +5,7 @@ using System.Windows.Forms;
 using System.Text;
 using TpsControls;
 using DRAVEVIO.Robotics.Dcl;
-using DRAVEVIO.Robotics.Dcl.Controller;
-using DRAVEVIO.Robotics.Dcl.Jogging;
+using static DRAVEVIO.Robotics.Dcl.Controller;
 using DRAVEVIO.Robotics.Dcl.Rapid;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
@@ -27,7 +26,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 		// The 'No Speed Change' grant
 		private Label				_lblSpeedDisplay;
-		private TextBox             _noGrant;
+		private System.Windows.Forms.TextBox             _noGrant;
 
 		// The command buttons
 		private TpsCtrlPicButtonEx	_cmd25;
@@ -244,7 +243,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			{
 				#region No Change Speed Grant
 				// The 'No Change Speed Grant'
-				_noGrant = new TextBox();
+				_noGrant = new System.Windows.Forms.TextBox();
 				// NT3.0 - Bring back the native windows form TextBox's behaviors
 				//         Different translations have different word counts and ends in different locations 
 				//         resulting in some translations to have only 3 lines of text before having to scroll

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using TpsControls;
 using DRAVEVIO.Robotics.Dcl;
-using DRAVEVIO.Robotics.Dcl.Controller;
 using DRAVEVIO.Robotics.Dcl.Rapid;
 using DRAVEVIO.Robotics.Tps.Resources;
 

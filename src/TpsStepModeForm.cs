@@ -308,10 +308,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			try
 			{
 				TpsCtrlPicButtonEx ctrl = (TpsCtrlPicButtonEx)sender;
-				QuickBarButton.UpImage = ctrl.UpImage;
+				((TpsCtrlPicButtonEx)QuickBarButton).UpImage = ctrl.UpImage;
 				// If the button has no down image, its up image is reused for both states of the
 				// quick bar button.
-				QuickBarButton.DownImage = (ctrl.DownImage == null ? ctrl.UpImage : ctrl.DownImage);
+				((TpsCtrlPicButtonEx)QuickBarButton).DownImage = (ctrl.DownImage == null ? ctrl.UpImage : ctrl.DownImage);
 
 				// The active button has to be read before the mode is changed, because afterwards
 				// the lookup would return the new button.

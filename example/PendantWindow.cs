@@ -1,0 +1,84 @@
+// The start: does the pendant runtime's part and no more. It finds the tool class by its Tac
+// attribute, places it in the tool slot at the bottom right of a 640x480 pendant screen, installs it
+// in three phases, and uninstalls and disposes it on close. F1-F4 stand for the pendant's jog keys.
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Taf.Base;
+using DRAVEVIO.Robotics.Tps.Controls;
+using DRAVEVIO.Robotics.WinCore.TPAppFwk.Base;
+using DRAVEVIO.Robotics.WinCore.TPAppFwkRuntime;
+
+namespace QuickSetHost
+{
+    public class PendantWindow : Form
+    {
+        private class HostSite : ITafSite { }
+
+        private readonly ITafSite _site = new HostSite();
+
+        /// <summary>The tool that the runtime loaded.</summary>
+        public Control Tool { get; private set; }
+
+        public PendantWindow()
+        {
+            Text = "Pendant";
+            ClientSize = new Size(640, 480);
+            StartPosition = FormStartPosition.Manual;
+            Location = new Point(0, 0);
+            BackColor = Color.WhiteSmoke;
+            KeyPreview = true;
+
+            Type toolType = typeof(TpsQuickSet).Assembly.GetTypes().First(t => t.GetCustomAttributes(typeof(TacAttribute), false)
+                .Cast<TacAttribute>().Any(a => a.ContainerType == TacContainerType.TOOL));
+            Tool = (Control)Activator.CreateInstance(toolType);
+            Tool.Bounds = new Rectangle(640 - 90, 480 - 41, 90, 41);
+            Controls.Add(Tool);
+            CreateControl();
+            Install(() => ((ITacSetupPrePhase)Tool).Install(_site, null));
+            Install(() => ((ITacSetup)Tool).Install(_site, null));
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            Install(() => ((ITacSetupPostPhase)Tool).Install(_site, null));
+        }
+
+        /// <summary>The hardware jog keys: F1 next unit, F2 linear/reorient/arm, F3 axis groups, F4 increment on/off.</summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            string[] messages = { "CHANGE_MECH", "CHANGE_LR", "CHANGE_A12", "CHANGE_INCREMENT" };
+            int key = e.KeyCode - Keys.F1;
+            if (key >= 0 && key < messages.Length)
+                TafReflector.SendTafReflectorMessage(new TafReflectionMessage("JOGGINGKEYS", messages[key]));
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            try
+            {
+                ((ITacSetup)Tool).Uninstall();
+            }
+            finally
+            {
+                Tool.Dispose();
+            }
+        }
+
+        private static void Install(Func<bool> phase)
+        {
+            try
+            {
+                phase();
+            }
+            catch (Exception x)
+            {
+                Console.Error.WriteLine("install failed: " + x);
+            }
+        }
+    }
+}
