@@ -1,0 +1,76 @@
+using System.Linq;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Dcl.Rapid;
+using DRAVEVIO.Robotics.Tps.Controls;
+using Xunit;
+using TpsListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
+using TpsListViewItem = DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem;
+
+namespace QuickSet.Tests
+{
+    public class TaskMenuTests
+    {
+        // As stubs/settings/tasks.settings: the program runs (the list is editable in Manual) and
+        // a third task is in synchronized movement.
+        private static readonly string[] Running = { "execution = Running", "task = T_SYNC, Normal, true, sync" };
+
+        private static TpsListViewItem Item(TpsQuickSetBase menu, string task)
+        {
+            return menu.Controls.OfType<TpsListView>().Single().Items.Cast<TpsListViewItem>().Single(i => i.Text == task);
+        }
+
+        /// <summary>Taps the task's row as a finger would.</summary>
+        private static void Tap(TpsQuickSetBase menu, string task)
+        {
+            TpsListViewItem item = Item(menu, task);
+            TpsListView list = menu.Controls.OfType<TpsListView>().Single();
+            var mouse = new MouseEventArgs(MouseButtons.Left, 1, item.Bounds.X + 20, item.Bounds.Y + 10, 0);
+            Pendant.Call(list, "OnMouseDown", mouse);
+            Pendant.Call(list, "OnMouseUp", mouse);
+            Application.DoEvents();
+        }
+
+        private static TaskSelectionState State(string task)
+        {
+            using (var rapid = new Rapid())
+            {
+                bool allowed;
+                return rapid.GetTaskPanel(out allowed).Single(t => t.Name == task).State;
+            }
+        }
+
+        [Fact]
+        public void CheckingATaskSelectsItOnTheController()
+        {
+            using (var p = new Pendant(Running))
+            {
+                TpsQuickSetBase menu = p.Open(5);
+                Assert.Equal(new[] { "T_BG", "T_ROB1", "T_SYNC" }, menu.Controls.OfType<TpsListView>().Single().Items.Cast<TpsListViewItem>().Select(i => i.Text));
+
+                Tap(menu, "T_BG");
+                Assert.Equal(TaskSelectionState.Active, State("T_BG"));
+                Pendant.Press(p.BarButtons[5]);
+                Assert.True(Item(p.Open(5), "T_BG").Checked);
+
+                Tap(p.Menu, "T_BG");
+                Assert.Equal(TaskSelectionState.UserSelectable, State("T_BG"));
+                Pendant.Press(p.BarButtons[5]);
+                Assert.False(Item(p.Open(5), "T_BG").Checked);
+            }
+        }
+
+        [Fact]
+        public void RefusedChangeShowsItsMessageAndChangesNothing()
+        {
+            using (var p = new Pendant(Running))
+            {
+                TpsQuickSetBase menu = p.Open(5);
+                Tap(menu, "T_SYNC");
+
+                Assert.Contains("The task cannot be changed while tasks are synchronized.", Assert.Single(p.Messages));
+                Assert.True(Item(menu, "T_SYNC").Checked);
+                Assert.Equal(TaskSelectionState.Active, State("T_SYNC"));
+            }
+        }
+    }
+}
