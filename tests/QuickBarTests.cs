@@ -1,4 +1,5 @@
 using System.Linq;
+using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Tps.Controls;
 using Xunit;
 
@@ -25,6 +26,35 @@ namespace QuickSet.Tests
 
                 Pendant.Press(p.Button);
                 Assert.False(p.Bar.Visible);
+            }
+        }
+
+        [Fact]
+        public void AutomaticDisablesUnitAndIncrementButtons()
+        {
+            using (var p = new Pendant())
+            using (var controller = new Controller())
+            {
+                p.Open(0);
+                Assert.Equal("TpsMecUnitForm", p.Menu.GetType().Name);
+
+                controller.SetOperationMode(Controller.OperatingModeType.Automatic);
+                Assert.Equal(new[] { false, false, true, true, true, true }, p.BarButtons.Select(b => b.Enabled));
+                Assert.Null(p.Menu);
+
+                controller.SetOperationMode(Controller.OperatingModeType.Manual);
+                Assert.True(p.BarButtons.All(b => b.Enabled));
+            }
+        }
+
+        [Fact]
+        public void SystemFailureShowsMessageInsteadOfBar()
+        {
+            using (var p = new Pendant("state = Uninitialized"))
+            {
+                Pendant.Press(p.Button);
+                Assert.Null(p.Bar);
+                Assert.Contains(p.Messages, m => m.StartsWith("System failure:"));
             }
         }
     }
