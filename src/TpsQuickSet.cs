@@ -642,6 +642,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _CloseActiveQuickForm();
+                _activeIndex = -1;
                 _quickBar.Visible = false;
             }
             catch (Exception e)

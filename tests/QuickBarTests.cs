@@ -44,6 +44,7 @@ namespace QuickSet.Tests
 
                 controller.SetOperationMode(Controller.OperatingModeType.Manual);
                 Assert.True(p.BarButtons.All(b => b.Enabled));
+                Assert.Equal("TpsMecUnitForm", p.Open(0).GetType().Name);
             }
         }
 
