@@ -82,7 +82,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
                 float points;
                 if (!float.TryParse(spec, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out points) || points <= 0)
                     points = 9f;
-                font = new Font(FontFamily.GenericSansSerif, points, bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Point);
+                // Sized in pixels, so that texts fit the small fixed-height labels of the pendant screen.
+                font = new Font(FontFamily.GenericSansSerif, points + 2, bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
                 _fonts[name ?? string.Empty] = font;
                 return font;
             }

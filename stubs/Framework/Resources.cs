@@ -147,8 +147,10 @@ namespace DRAVEVIO.Robotics.Tps.Resources
                     using (var brush = new SolidBrush(text))
                     using (var format = new StringFormat())
                     {
-                        format.Alignment = StringAlignment.Center;
-                        format.LineAlignment = StringAlignment.Center;
+                        // A wide skin carries the code's own text in its middle, so its name goes to the corner.
+                        bool skin = size.Width >= 3 * size.Height;
+                        format.Alignment = skin ? StringAlignment.Far : StringAlignment.Center;
+                        format.LineAlignment = skin ? StringAlignment.Far : StringAlignment.Center;
                         format.Trimming = StringTrimming.None;
                         g.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
                         g.DrawString(label, font, brush, new RectangleF(1, 1, size.Width - 2, size.Height - 2), format);
