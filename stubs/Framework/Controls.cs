@@ -106,11 +106,50 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
         }
     }
 
-    /// <summary>A push button: BackColor, a stretched BackgroundImage, and its Text centred.</summary>
-    public class Button : TpsControl
+    /// <summary>
+    /// Base of the stand-in's buttons: drawn pressed while the left mouse button is held, and
+    /// redrawn when its text or enabled state changes.
+    /// </summary>
+    public abstract class PressableControl : TpsControl
     {
-        private bool _down;
+        protected bool IsPressed { get; private set; }
 
+        protected override void OnMouseDown(SWF.MouseEventArgs e)
+        {
+            if (e.Button == SWF.MouseButtons.Left)
+            {
+                IsPressed = true;
+                Invalidate();
+            }
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseUp(SWF.MouseEventArgs e)
+        {
+            if (IsPressed)
+            {
+                IsPressed = false;
+                Invalidate();
+            }
+            base.OnMouseUp(e);
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            Invalidate();
+            base.OnTextChanged(e);
+        }
+
+        protected override void OnEnabledChanged(EventArgs e)
+        {
+            Invalidate();
+            base.OnEnabledChanged(e);
+        }
+    }
+
+    /// <summary>A push button: BackColor, a stretched BackgroundImage, and its Text centred.</summary>
+    public class Button : PressableControl
+    {
         public Button()
         {
             SetStyle(SWF.ControlStyles.UserPaint | SWF.ControlStyles.AllPaintingInWmPaint |
@@ -134,7 +173,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             }
             else
             {
-                if (_down)
+                if (IsPressed)
                 {
                     using (var brush = new SolidBrush(Color.FromArgb(210, 218, 232)))
                         g.FillRectangle(brush, r);
@@ -151,37 +190,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             base.OnPaint(e);
         }
 
-        protected override void OnMouseDown(SWF.MouseEventArgs e)
-        {
-            if (e.Button == SWF.MouseButtons.Left)
-            {
-                _down = true;
-                Invalidate();
-            }
-            base.OnMouseDown(e);
-        }
-
-        protected override void OnMouseUp(SWF.MouseEventArgs e)
-        {
-            if (_down)
-            {
-                _down = false;
-                Invalidate();
-            }
-            base.OnMouseUp(e);
-        }
-
-        protected override void OnTextChanged(EventArgs e)
-        {
-            Invalidate();
-            base.OnTextChanged(e);
-        }
-
-        protected override void OnEnabledChanged(EventArgs e)
-        {
-            Invalidate();
-            base.OnEnabledChanged(e);
-        }
     }
 
     /// <summary>A text label; Title is the text shown.</summary>

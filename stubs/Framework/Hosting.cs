@@ -72,11 +72,10 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk.GoldenFrame
     /// it; every hide, by a click or by other code, calls Notify(false). Whether it is open is read
     /// from the form's Visible. Pressed is true while the mouse is held or the form is visible.
     /// </summary>
-    public abstract class TacFormLauncherBase : TpsControl
+    public abstract class TacFormLauncherBase : PressableControl
     {
         private TafFormBase _form;
         private bool _formCreated;
-        private bool _mouseHeld;
 
         protected TacFormLauncherBase()
         {
@@ -85,7 +84,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk.GoldenFrame
 
         public bool Pressed
         {
-            get { return _mouseHeld || (_form != null && !_form.IsDisposed && _form.Visible); }
+            get { return IsPressed || (_form != null && !_form.IsDisposed && _form.Visible); }
         }
 
         protected abstract TafFormBase CreateForm();
@@ -120,22 +119,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk.GoldenFrame
         protected override void OnMouseDown(MouseEventArgs e)
         {
             EnsureForm();
-            if (e.Button == MouseButtons.Left)
-            {
-                _mouseHeld = true;
-                Invalidate();
-            }
             base.OnMouseDown(e);
-        }
-
-        protected override void OnMouseUp(MouseEventArgs e)
-        {
-            if (_mouseHeld)
-            {
-                _mouseHeld = false;
-                Invalidate();
-            }
-            base.OnMouseUp(e);
         }
 
         protected override void OnClick(EventArgs e)

@@ -14,7 +14,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     /// (DownImage, or UpImage shifted, with a frame) while the mouse is held. When disabled it is
     /// greyed and, unless CrossDisabled, crossed out in red.
     /// </summary>
-    public class TpsCtrlPicButtonEx : TpsControl
+    public class TpsCtrlPicButtonEx : PressableControl
     {
         public enum TpsCtrlPicButtonExTextPos { Center, Right, DOWN, bottom, Custom }
 
@@ -33,7 +33,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         private Color _lineColor = Color.White;
         private bool _crossDisabled;
         private bool _coordinated;
-        private bool _pressed;
 
         public TpsCtrlPicButtonEx()
         {
@@ -157,11 +156,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             Graphics g = e.Graphics;
             var imageRect = new Rectangle(ImageLeft, ImageTop, _imageSize.Width, _imageSize.Height);
-            Image image = _pressed && _downImage != null ? _downImage : _upImage;
+            Image image = IsPressed && _downImage != null ? _downImage : _upImage;
             if (image != null)
             {
                 Rectangle target = imageRect;
-                if (_pressed && _downImage == null)
+                if (IsPressed && _downImage == null)
                     target.Offset(1, 1);
                 g.DrawImage(image, target, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, _magentaKey);
                 if (!Enabled)
@@ -170,7 +169,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         g.FillRectangle(wash, imageRect);
                 }
             }
-            if (_pressed)
+            if (IsPressed)
             {
                 using (var pen = new Pen(DRAVEVIO_BG_Head_B))
                     g.DrawRectangle(pen, imageRect.X, imageRect.Y, imageRect.Width - 1, imageRect.Height - 1);
@@ -223,36 +222,5 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             base.OnPaint(e);
         }
 
-        protected override void OnMouseDown(SWF.MouseEventArgs e)
-        {
-            if (e.Button == SWF.MouseButtons.Left)
-            {
-                _pressed = true;
-                Invalidate();
-            }
-            base.OnMouseDown(e);
-        }
-
-        protected override void OnMouseUp(SWF.MouseEventArgs e)
-        {
-            if (_pressed)
-            {
-                _pressed = false;
-                Invalidate();
-            }
-            base.OnMouseUp(e);
-        }
-
-        protected override void OnTextChanged(EventArgs e)
-        {
-            Invalidate();
-            base.OnTextChanged(e);
-        }
-
-        protected override void OnEnabledChanged(EventArgs e)
-        {
-            Invalidate();
-            base.OnEnabledChanged(e);
-        }
     }
 }

@@ -147,10 +147,10 @@ namespace DRAVEVIO.Robotics.Tps.Resources
                     using (var brush = new SolidBrush(text))
                     using (var format = new StringFormat())
                     {
-                        // A wide skin carries the code's own text in its middle, so its name goes to the corner.
-                        bool skin = size.Width >= 3 * size.Height;
-                        format.Alignment = skin ? StringAlignment.Far : StringAlignment.Center;
-                        format.LineAlignment = skin ? StringAlignment.Far : StringAlignment.Center;
+                        // The code may draw its own text over the middle of a picture, so the name goes to
+                        // the bottom (and, on a wide skin, to the corner).
+                        format.Alignment = size.Width >= 3 * size.Height ? StringAlignment.Far : StringAlignment.Center;
+                        format.LineAlignment = StringAlignment.Far;
                         format.Trimming = StringTrimming.None;
                         g.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
                         g.DrawString(label, font, brush, new RectangleF(1, 1, size.Width - 2, size.Height - 2), format);
