@@ -1,6 +1,5 @@
 // Stand-in for the robot controller API: the small controller-side helpers and codes (platform,
-// controller address, console trace, device server, mastership resources, error codes) and the
-// namespaces the project imports without taking anything from them.
+// controller address, console trace, device server, mastership resources, error codes).
 using System;
 using DRAVEVIO.Robotics.Simulation;
 
@@ -60,34 +59,4 @@ namespace DRAVEVIO.Robotics.Dcl
         Mastership = -1073445862,   // the same code as DclControllerError.NotMaster
         Panel_Di_IndependentNotSupported = unchecked((int)0xC004A40C),
     }
-}
-
-namespace DRAVEVIO.Robotics.Dcl.Internal
-{
-    /// <summary>Placeholder: the project imports this namespace but uses nothing from it.</summary>
-    public static class DclInternalNamespace { }
-}
-
-namespace DRAVEVIO.Robotics.Controllers
-{
-    /// <summary>Placeholder: the project imports this namespace but uses nothing from it.</summary>
-    public static class ControllersNamespace { }
-}
-
-namespace DRAVEVIO.Robotics.Controllers.Messaging
-{
-    /// <summary>Placeholder: the project imports this namespace but uses nothing from it.</summary>
-    public static class MessagingNamespace { }
-}
-
-namespace DRAVEVIO.Robotics.Controllers.Configuration
-{
-    /// <summary>Placeholder: the project imports this namespace but uses nothing from it.</summary>
-    public static class ConfigurationNamespace { }
-}
-
-namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
-{
-    /// <summary>Placeholder: the project imports this namespace but uses nothing from it.</summary>
-    public static class ConfigurationDomainNamespace { }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the pendant framework: namespaces that the project imports but takes nothing from.
+// Stand-in for the pendant framework and the robot controller API: namespaces that the project
+// imports but takes nothing from.
 // Each gets one small internal placeholder type so that its using directive compiles.
 
 namespace TpsControls
@@ -37,6 +38,31 @@ namespace DRAVEVIO.Robotics.GTPU.Windows.Forms
 }
 
 namespace DRAVEVIO.Robotics.WinCore.Base
+{
+    internal static class NamespacePlaceholder { }
+}
+
+namespace DRAVEVIO.Robotics.Dcl.Internal
+{
+    internal static class NamespacePlaceholder { }
+}
+
+namespace DRAVEVIO.Robotics.Controllers
+{
+    internal static class NamespacePlaceholder { }
+}
+
+namespace DRAVEVIO.Robotics.Controllers.Messaging
+{
+    internal static class NamespacePlaceholder { }
+}
+
+namespace DRAVEVIO.Robotics.Controllers.Configuration
+{
+    internal static class NamespacePlaceholder { }
+}
+
+namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
 {
     internal static class NamespacePlaceholder { }
 }
