@@ -340,8 +340,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this._btMotorOnOff.UpImage = _tpsRM.GetImage("TpsQuickSetMotors.png");
                     this._btMotorOnOff.Text = "On";
                     this._motorState = MotorState.On;
-                    // The button is only ever disabled here, never re-enabled. Leaving motors-on
-                    // does not restore Enabled; only a mode change does.
+                    // In automatic mode the button is disabled only while the motors are on.
                     if (this._opMode == OPMode.Automatic)
                         _btMotorOnOff.Enabled = false;
                 }
@@ -350,6 +349,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this._btMotorOnOff.UpImage = _tpsRM.GetImage("TpsQuickSetMotorsGuardStop.png");
                     this._btMotorOnOff.Text = "Off";
                     this._motorState = MotorState.Off;
+                    _btMotorOnOff.Enabled = true;
                 }
                 this._gbmotorOnOff.Invalidate();
             }

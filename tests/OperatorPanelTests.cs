@@ -8,6 +8,11 @@ namespace QuickSet.Tests
 {
     public class OperatorPanelTests
     {
+        private static TpsCtrlPicButtonEx[] Buttons(Pendant p)
+        {
+            return p.Open(0).Controls.Cast<Control>().SelectMany(g => g.Controls.OfType<TpsCtrlPicButtonEx>()).ToArray();
+        }
+
         [Fact]
         public void PanelSwitchesModeAndMotorsThroughTheVirtualInputs()
         {
@@ -16,9 +21,7 @@ namespace QuickSet.Tests
             {
                 Pendant.Press(p.Button);
                 Assert.Equal("TpsAsimov", p.BarButtons[0].Tag.GetType().Name);
-                TpsQuickSetBase panel = p.Open(0);
-                TpsCtrlPicButtonEx[] buttons = panel.Controls.Cast<Control>()
-                    .SelectMany(g => g.Controls.OfType<TpsCtrlPicButtonEx>()).ToArray();
+                TpsCtrlPicButtonEx[] buttons = Buttons(p);
                 TpsCtrlPicButtonEx motors = buttons[0], auto = buttons.Single(b => b.Text == "Auto"), manual = buttons.Single(b => b.Text == "Manual");
 
                 Pendant.Press(auto);
@@ -39,6 +42,25 @@ namespace QuickSet.Tests
                 Pendant.Press(motors);
                 Assert.Equal(Controller.StateType.MotorsOff, controller.State);
                 Assert.Equal("Off", motors.Text);
+            }
+        }
+
+        [Fact]
+        public void MotorsCanBeTurnedOnAgainAfterAutoDroppedThem()
+        {
+            using (var p = new Pendant("softsafety = true"))
+            using (var controller = new Controller())
+            {
+                TpsCtrlPicButtonEx[] buttons = Buttons(p);
+                TpsCtrlPicButtonEx motors = buttons[0];
+                Pendant.Press(motors);
+                Assert.Equal(Controller.StateType.MotorsOn, controller.State);
+
+                Pendant.Press(buttons.Single(b => b.Text == "Auto"));
+                Assert.Equal(Controller.StateType.MotorsOff, controller.State);
+                Assert.True(motors.Enabled);
+                Pendant.Press(motors);
+                Assert.Equal(Controller.StateType.MotorsOn, controller.State);
             }
         }
     }
