@@ -1,6 +1,7 @@
 // The start: does the pendant runtime's part and no more. It finds the tool class by its Tac
 // attribute, places it in the tool slot at the bottom right of a 640x480 pendant screen, installs it
-// in three phases, and uninstalls and disposes it on close. F1-F4 stand for the pendant's jog keys.
+// in three phases, and uninstalls and disposes it on close. F1-F4, in any of the program's windows,
+// stand for the pendant's jog keys.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -12,8 +13,10 @@ using DRAVEVIO.Robotics.WinCore.TPAppFwkRuntime;
 
 namespace QuickSetHost
 {
-    public class PendantWindow : Form
+    public class PendantWindow : Form, IMessageFilter
     {
+        private const int WM_KEYDOWN = 0x0100;
+
         private class HostSite : ITafSite { }
 
         private readonly ITafSite _site = new HostSite();
@@ -28,7 +31,6 @@ namespace QuickSetHost
             StartPosition = FormStartPosition.Manual;
             Location = new Point(0, 0);
             BackColor = Color.WhiteSmoke;
-            KeyPreview = true;
 
             Type toolType = typeof(TpsQuickSet).Assembly.GetTypes().First(t => t.GetCustomAttributes(typeof(TacAttribute), false)
                 .Cast<TacAttribute>().Any(a => a.ContainerType == TacContainerType.TOOL));
@@ -38,6 +40,7 @@ namespace QuickSetHost
             CreateControl();
             Install(() => ((ITacSetupPrePhase)Tool).Install(_site, null));
             Install(() => ((ITacSetup)Tool).Install(_site, null));
+            Application.AddMessageFilter(this);
         }
 
         protected override void OnShown(EventArgs e)
@@ -46,19 +49,24 @@ namespace QuickSetHost
             Install(() => ((ITacSetupPostPhase)Tool).Install(_site, null));
         }
 
-        /// <summary>The hardware jog keys: F1 next unit, F2 linear/reorient/arm, F3 axis groups, F4 increment on/off.</summary>
-        protected override void OnKeyDown(KeyEventArgs e)
+        /// <summary>
+        /// The hardware jog keys, whichever of the program's windows has the keyboard: F1 next unit,
+        /// F2 linear/reorient/arm, F3 axis groups, F4 increment on/off.
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
         {
-            base.OnKeyDown(e);
             string[] messages = { "CHANGE_MECH", "CHANGE_LR", "CHANGE_A12", "CHANGE_INCREMENT" };
-            int key = e.KeyCode - Keys.F1;
-            if (key >= 0 && key < messages.Length)
-                TafReflector.SendTafReflectorMessage(new TafReflectionMessage("JOGGINGKEYS", messages[key]));
+            int key = m.Msg == WM_KEYDOWN ? (int)m.WParam - (int)Keys.F1 : -1;
+            if (key < 0 || key >= messages.Length)
+                return false;
+            TafReflector.SendTafReflectorMessage(new TafReflectionMessage("JOGGINGKEYS", messages[key]));
+            return true;
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             base.OnFormClosing(e);
+            Application.RemoveMessageFilter(this);
             try
             {
                 ((ITacSetup)Tool).Uninstall();

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using DRAVEVIO.Robotics.Controllers.MotionDomain;
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Dcl.Motion;
@@ -47,6 +50,38 @@ namespace QuickSet.Tests
                 Assert.Equal(IncrementalModeType.Off, jogging.ActiveIncrement);
                 Key("CHANGE_INCREMENT");
                 Assert.Equal(IncrementalModeType.Large, jogging.ActiveIncrement);
+            }
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool PostMessage(IntPtr window, int message, IntPtr key, IntPtr data);
+
+        /// <summary>Queues a key press for a window, as the window system does for the window that has the keyboard.</summary>
+        private static void Press(Control window, Keys key)
+        {
+            Type xplat = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");   // Mono's window-system driver
+            Type msg = xplat?.Assembly.GetType("System.Windows.Forms.Msg");
+            if (xplat == null)
+                PostMessage(window.Handle, 0x0100, (IntPtr)key, IntPtr.Zero);
+            else
+                xplat.GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null,
+                    new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null)
+                    .Invoke(null, new object[] { window.Handle, Enum.ToObject(msg, 0x0100), (IntPtr)key, IntPtr.Zero });
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void KeysReachTheToolWhileTheBarOrAMenuHasTheKeyboard()
+        {
+            using (var p = new Pendant())
+            using (Jogging jogging = Jogging.CreateDclJogging())
+            {
+                Control menu = p.Open(0);
+                Press(p.Bar, Keys.F1);
+                Assert.Equal("STN_1", jogging.ActiveMechUnit.Name);
+                Assert.Equal("STN_1", ((MechUnitInfo)menu.GetType().GetProperty("ActiveMechUnit", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).Name);
+                Press(menu, Keys.F1);
+                Assert.Equal("TRACK_1", jogging.ActiveMechUnit.Name);
             }
         }
 
