@@ -1,11 +1,12 @@
 // The start: does the pendant runtime's part and no more. It finds the tool class by its Tac
 // attribute, places it in the tool slot at the bottom right of a 640x480 pendant screen, installs it
 // in three phases, and uninstalls and disposes it on close. F1-F4, in any of the program's windows,
-// stand for the pendant's jog keys.
+// stand for the pendant's jog keys, and F5 for its joystick.
 using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using DRAVEVIO.Robotics.Simulation;
 using DRAVEVIO.Robotics.Taf.Base;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.WinCore.TPAppFwk.Base;
@@ -51,15 +52,18 @@ namespace QuickSetHost
 
         /// <summary>
         /// The hardware jog keys, whichever of the program's windows has the keyboard: F1 next unit,
-        /// F2 linear/reorient/arm, F3 axis groups, F4 increment on/off.
+        /// F2 linear/reorient/arm, F3 axis groups, F4 increment on/off; F5 a deflection of the joystick.
         /// </summary>
         public bool PreFilterMessage(ref Message m)
         {
             string[] messages = { "CHANGE_MECH", "CHANGE_LR", "CHANGE_A12", "CHANGE_INCREMENT" };
             int key = m.Msg == WM_KEYDOWN ? (int)m.WParam - (int)Keys.F1 : -1;
-            if (key < 0 || key >= messages.Length)
+            if (key == messages.Length)
+                SimJoystick.Deflect();
+            else if (key >= 0 && key < messages.Length)
+                TafReflector.SendTafReflectorMessage(new TafReflectionMessage("JOGGINGKEYS", messages[key]));
+            else
                 return false;
-            TafReflector.SendTafReflectorMessage(new TafReflectionMessage("JOGGINGKEYS", messages[key]));
             return true;
         }
 

@@ -86,6 +86,20 @@ namespace QuickSet.Tests
         }
 
         [Fact]
+        public void JoystickJogErrorAtASingularPointFallsBackToAxes()
+        {
+            foreach (string singular in new[] { "ROB_1", "" })
+                using (var p = new Pendant("singular = " + singular))
+                using (Jogging jogging = Jogging.CreateDclJogging())
+                {
+                    Press(p.Window, Keys.F5);
+                    MotionModeType expected = singular == "" ? MotionModeType.Linear : MotionModeType.Axis123;
+                    Assert.Equal(expected, jogging.ActiveMotionMode);
+                    Assert.Equal(expected, p.Button.GetType().GetField("lastMotionMode", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p.Button));
+                }
+        }
+
+        [Fact]
         public void KeysChangeNothingInAutomatic()
         {
             using (new Pendant("mode = Automatic"))

@@ -31,13 +31,12 @@ namespace DRAVEVIO.Robotics.Dcl
         public event EventHandler ActiveMechUnitChanged;
         public event MechUnitDataEventHandler ActiveMechUnitDataChanged;
         public event EventHandler IncrementalModeTypeChanged;
-        /// <summary>Raised with JogErrorArgs; the simulation does no jogging, so no jog error occurs.</summary>
-#pragma warning disable 67
+        /// <summary>Raised with JogErrorArgs when a jog fails (SimJoystick.Deflect at a singular point).</summary>
         public event EventHandler JogError;
-#pragma warning restore 67
 
         internal void RaiseActiveUnitChanged() { EventHandler h = ActiveMechUnitChanged; if (h != null) h(this, EventArgs.Empty); }
         internal void RaiseActiveData(MechUnit sender, MechUnitDataEventArgs e) { MechUnitDataEventHandler h = ActiveMechUnitDataChanged; if (h != null) h(sender, e); }
+        internal void RaiseJogError(JogErrorArgs e) { EventHandler h = JogError; if (h != null) h(this, e); }
         internal void RaiseIncrementChanged() { EventHandler h = IncrementalModeTypeChanged; if (h != null) h(this, EventArgs.Empty); }
 
         /// <summary>Throws GeneralException NoActiveMechUnitFound when the controller has no unit.</summary>

@@ -92,6 +92,7 @@ namespace DRAVEVIO.Robotics.Simulation
         internal static List<SimTask> Tasks;
         internal static List<SimData> Data;
         internal static List<string> CoordGroup;
+        internal static HashSet<string> Singular;   // units that stand at a singular point
         internal static HashSet<string> Options, Rights;
         internal static HashSet<MastershipResource> HeldElsewhere;
         internal static Dictionary<MastershipResource, int> Held;
@@ -177,6 +178,7 @@ namespace DRAVEVIO.Robotics.Simulation
                     HeldElsewhere.Add(Parse(r, MastershipResource.Edit));
                 Held = new Dictionary<MastershipResource, int>();
                 CoordGroup = new List<string>(SimSettings.GetList("coordinated"));
+                Singular = new HashSet<string>(SimSettings.GetList("singular"), StringComparer.OrdinalIgnoreCase);
 
                 Tasks = new List<SimTask>();
                 foreach (string[] f in SimSettings.GetAll("task"))
@@ -398,6 +400,18 @@ namespace DRAVEVIO.Robotics.Simulation
             if (u.Mode == mode) return;
             u.Mode = mode;
             RaiseUnitData(u, MechanicalUnitDataChangeReason.MotionMode);
+        }
+
+        /// <summary>A joystick jog of the active unit: at a singular point a Cartesian jog fails and
+        /// raises JogError on every live Jogging; any other jog changes nothing that is shown.</summary>
+        internal static void Jog()
+        {
+            SimUnit u = Active;
+            if (u == null || !Singular.Contains(u.Name) || (u.Mode != MotionModeType.Linear && u.Mode != MotionModeType.Reorient))
+                return;
+            JogErrorArgs args = new JogErrorArgs(JogErrorState.Occurred);
+            foreach (Dcl.Jogging j in Live(Joggings))
+                j.RaiseJogError(args);
         }
 
         internal static void SetIncrement(IncrementalModeType value)
