@@ -1,7 +1,8 @@
 // The start: does the pendant runtime's part and no more. It finds the tool class by its Tac
 // attribute, places it in the tool slot at the bottom right of a 640x480 pendant screen, installs it
 // in three phases, and uninstalls and disposes it on close. F1-F4, in any of the program's windows,
-// stand for the pendant's jog keys, and F5 for its joystick.
+// stand for the pendant's jog keys, F5 for its joystick, F6 for its Stop button, and F7 and F8 for
+// its jogging view choosing the next tool and work object.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -52,16 +53,21 @@ namespace QuickSetHost
 
         /// <summary>
         /// The hardware jog keys, whichever of the program's windows has the keyboard: F1 next unit,
-        /// F2 linear/reorient/arm, F3 axis groups, F4 increment on/off; F5 a deflection of the joystick.
+        /// F2 linear/reorient/arm, F3 axis groups, F4 increment on/off; F5 a deflection of the joystick;
+        /// F6 the Stop button; F7 and F8 the jogging view's next tool and next work object.
         /// </summary>
         public bool PreFilterMessage(ref Message m)
         {
             string[] messages = { "CHANGE_MECH", "CHANGE_LR", "CHANGE_A12", "CHANGE_INCREMENT" };
-            int key = m.Msg == WM_KEYDOWN ? (int)m.WParam - (int)Keys.F1 : -1;
-            if (key == messages.Length)
+            Keys key = m.Msg == WM_KEYDOWN ? (Keys)(int)m.WParam : Keys.None;
+            if (key >= Keys.F1 && key < Keys.F1 + messages.Length)
+                TafReflector.SendTafReflectorMessage(new TafReflectionMessage("JOGGINGKEYS", messages[key - Keys.F1]));
+            else if (key == Keys.F5)
                 SimJoystick.Deflect();
-            else if (key >= 0 && key < messages.Length)
-                TafReflector.SendTafReflectorMessage(new TafReflectionMessage("JOGGINGKEYS", messages[key]));
+            else if (key == Keys.F6)
+                SimStopButton.Press();
+            else if (key == Keys.F7 || key == Keys.F8)
+                SimJoggingView.SelectNext(key == Keys.F7);
             else
                 return false;
             return true;

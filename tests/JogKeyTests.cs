@@ -57,7 +57,7 @@ namespace QuickSet.Tests
         private static extern bool PostMessage(IntPtr window, int message, IntPtr key, IntPtr data);
 
         /// <summary>Queues a key press for a window, as the window system does for the window that has the keyboard.</summary>
-        private static void Press(Control window, Keys key)
+        internal static void Press(Control window, Keys key)
         {
             Type xplat = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");   // Mono's window-system driver
             Type msg = xplat?.Assembly.GetType("System.Windows.Forms.Msg");

@@ -104,6 +104,22 @@ namespace QuickSet.Tests
         }
 
         [Fact]
+        public void JoggingViewKeysShowTheNextToolAndWorkObject()
+        {
+            using (var p = new Pendant())
+            {
+                Control rob = Panel(p.Open(0), "ROB_1");
+                Control tool = Find(rob, "LabelButton", "tool0"), wobj = Find(rob, "LabelButton", "wobj0");
+                JogKeyTests.Press(p.Bar, Keys.F7);
+                Assert.Equal("tGrip...", tool.Text);
+                JogKeyTests.Press(p.Bar, Keys.F8);
+                Assert.Equal("wTable", wobj.Text);
+                JogKeyTests.Press(p.Bar, Keys.F7);
+                Assert.Equal("tool0", tool.Text);
+            }
+        }
+
+        [Fact]
         public void ClosedDialogLeavesTheFormUsableForTheNext()
         {
             using (var p = new Pendant())

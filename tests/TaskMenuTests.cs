@@ -60,6 +60,26 @@ namespace QuickSet.Tests
         }
 
         [Fact]
+        public void StopKeyStopsTheProgramAndLocksTheList()
+        {
+            using (var p = new Pendant(Running))
+            using (var rapid = new Rapid())
+            {
+                TpsQuickSetBase menu = p.Open(5);
+                int stops = 0;
+                rapid.ExecutionChange += delegate { stops++; };
+                Assert.Equal(0, Item(menu, "T_ROB1").SubItems[1].ImageIndex);
+
+                JogKeyTests.Press(p.Window, Keys.F6);
+                Assert.Equal(new[] { -1, 1, 1 }, new[] { "T_BG", "T_ROB1", "T_SYNC" }.Select(t => Item(menu, t).SubItems[1].ImageIndex));
+                Assert.All(menu.Controls.OfType<TpsListView>().Single().Items.Cast<TpsListViewItem>(), i => Assert.False(i.Enabled));
+                JogKeyTests.Press(menu, Keys.F6);
+                Assert.Equal(1, stops);
+                Assert.Equal(ExecutionStatus.Stopped, rapid.Execution);
+            }
+        }
+
+        [Fact]
         public void RefusedChangeShowsItsMessageAndChangesNothing()
         {
             using (var p = new Pendant(Running))

@@ -173,12 +173,18 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
         }
 
         public event ExecutionCycleEventHandler ExecutionCycleChanged;
-        /// <summary>Program start and stop are not simulated, so this is never raised.</summary>
-#pragma warning disable 67
+        /// <summary>Raised with ExecutionStop when the program stops (SimStopButton.Press).</summary>
         public event ExecutionChangeHandler ExecutionChange;
-#pragma warning restore 67
         public event RapidExecutionStateChangeHandler ExecutionStateChange;
         public event TaskPanelEventHandler TaskPanelChanged;
+
+        internal void RaiseStop(ExecutionStateArgs states)
+        {
+            ExecutionChangeHandler h = ExecutionChange;
+            if (h != null) h(this, new ExecutionArgs(ExecutionEvent.ExecutionStop));
+            RapidExecutionStateChangeHandler s = ExecutionStateChange;
+            if (s != null) s(this, states);
+        }
 
         public class TaskPanelItem
         {

@@ -414,6 +414,22 @@ namespace DRAVEVIO.Robotics.Simulation
                 j.RaiseJogError(args);
         }
 
+        /// <summary>The pendant's Stop button: a running program stops, and every live Rapid raises
+        /// ExecutionChange (ExecutionStop) and ExecutionStateChange with the normal tasks' new states.</summary>
+        internal static void Stop()
+        {
+            if (Execution != ExecutionStatus.Running) return;
+            Execution = ExecutionStatus.Stopped;
+            List<Dcl.Rapid.Rapid.TaskExecutionState> states = new List<Dcl.Rapid.Rapid.TaskExecutionState>();
+            lock (Gate)
+                foreach (SimTask t in Tasks)
+                    if (t.Type == TaskType.Normal)
+                        states.Add(new Dcl.Rapid.Rapid.TaskExecutionState(t.Name, TaskState(t)));
+            Dcl.Rapid.Rapid.ExecutionStateArgs args = new Dcl.Rapid.Rapid.ExecutionStateArgs(states.ToArray());
+            foreach (Dcl.Rapid.Rapid r in Live(Rapids))
+                r.RaiseStop(args);
+        }
+
         internal static void SetIncrement(IncrementalModeType value)
         {
             if (!Enum.IsDefined(typeof(IncrementalModeType), value))
