@@ -165,10 +165,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
             {
                 ExecutionStateArgs stateArgs = new ExecutionStateArgs(new[] { new TaskExecutionState(t.Name, Sim.TaskState(t)) });
                 foreach (Rapid r in Sim.Live(Sim.Rapids))
-                {
-                    RapidExecutionStateChangeHandler h = r.ExecutionStateChange;
-                    if (h != null) h(r, stateArgs);
-                }
+                    r.RaiseExecutionState(stateArgs);
             }
         }
 
@@ -182,8 +179,13 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
         {
             ExecutionChangeHandler h = ExecutionChange;
             if (h != null) h(this, new ExecutionArgs(ExecutionEvent.ExecutionStop));
-            RapidExecutionStateChangeHandler s = ExecutionStateChange;
-            if (s != null) s(this, states);
+            RaiseExecutionState(states);
+        }
+
+        internal void RaiseExecutionState(ExecutionStateArgs states)
+        {
+            RapidExecutionStateChangeHandler h = ExecutionStateChange;
+            if (h != null) h(this, states);
         }
 
         public class TaskPanelItem
