@@ -60,7 +60,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_panelDetails.SupervisionButtonClicked    += new EventHandler(_panelDetails_SupervisionButtonClicked);
 			}
 			// _activeMechUnit is not assigned until Install runs, so in the constructor this block
-			// is skipped and the jog supervision status is left unset here.
+			// is skipped; Install sets the jog supervision status.
 			if (_activeMechUnit!=null)
 			{
 				MechUnit mechUnit = (mechUnits.GetMechUnit(_activeMechUnit.MechUnitInfo));
@@ -192,6 +192,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				_panelDetails.SelectMotionMode(_activeMechUnit.MotionModeType);
   				_panelDetails.SelectCoordinateSystem(_activeMechUnit.CoordinateSystem);
+				MechUnit jogUnit = _iMechUnitsCache.GetMechUnit(_activeMechUnit.MechUnitInfo);
+				_panelDetails.JogSupervisionStatus = jogUnit != null && jogUnit.JogSupervisionStatus;
 
 				DefaultIncrementalMode = _dclJogging.ActiveIncrement;    
 

@@ -130,6 +130,18 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       }
     }
 
+    protected override void OnTextChanged( EventArgs e )
+    {
+      textSize = SizeF.Empty;
+      base.OnTextChanged( e );
+    }
+
+    protected override void OnFontChanged( EventArgs e )
+    {
+      textSize = SizeF.Empty;
+      base.OnFontChanged( e );
+    }
+
     public override Color ForeColor
     {
       get
@@ -209,8 +221,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           // With an icon, the text left edge is kept at or after 2+4+24 = 30 pixels.
           indent         += imageIndent + imageWH;
         }
-        // The text size is measured only once and cached. Changing Text or Font later keeps the
-        // first measured size.
+        // The text size is measured once and cached until Text or Font changes.
         if ( textSize.IsEmpty )
         {
           textSize      = gphs.MeasureString( Text, Font );                      

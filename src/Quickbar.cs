@@ -83,6 +83,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			try{
 				// Increase the with if the new option ui is larger.. move again
 				Width = _optionUI.Width + DRAVEVIO.Robotics.Tps.Controls.Quickbar.DEFAULT_WIDTH;
+				// The bar follows the option panel's height too, as in ShowOption.
+				Height = _optionUI.Height;
 				Left = GetLeftPos();
 			}
 			catch(GeneralException ge){

@@ -820,15 +820,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				}
 				else
 				{
+					String message = _message;
 					if (component != String.Empty)
 					{
 						// Builds a message naming the invalid data and the failing component that
 						// IsValid reported, then strips every backslash. When no component was
 						// reported, the preset ErrorMessage is shown instead.
-						_message = String.Format(_tpsRM.GetString("VIEWJGN_TXT_INVALIDSEL"), info.Name, component);
-						_message = _message.Replace("\\", String.Empty);
+						message = String.Format(_tpsRM.GetString("VIEWJGN_TXT_INVALIDSEL"), info.Name, component);
+						message = message.Replace("\\", String.Empty);
 					}
-					_showErrorMessage(_message, _caption);
+					_showErrorMessage(message, _caption);
 				}
 			}
 			catch (DRAVEVIO.Robotics.GeneralException gEx)

@@ -410,10 +410,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         {
                             WriteIOSignal(_ios_VP_MOTOPB, 1);
                         }
-                        else
+                        else if (_ios_VP_ENABLE != null)
                         {
-                            // This read has no null check on _ios_VP_ENABLE, unlike the manual
-                            // branch.
                             _dclIO.ReadSignal(_ios_VP_ENABLE, out state);
                             if (state.Value == 1)
                                 WriteIOSignal(_ios_VP_ENABLE, 0);
@@ -561,7 +559,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 // at (97,17), and the inner fill is 80×64 at (98,18).
                 int borderwidth = 3;
                 int borderOffset = 1;
-                // These brushes are not disposed.
                 Brush brush = new SolidBrush(color);
                 Brush backBrush = new SolidBrush(this.BackColor);
 
@@ -575,6 +572,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                           button.Location.Y - (borderwidth - borderOffset),
                                           button.Width + (borderwidth - borderOffset) * 2,
                                           button.Height + (borderwidth - borderOffset) * 2);
+                brush.Dispose();
+                backBrush.Dispose();
             }
             catch (Exception exc)
             {

@@ -120,10 +120,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
           if ( _downImage == null )
           {
-            gphs.DrawRectangle( _penBorder, ClientRectangle );
             // The source area is fixed at 62x55 pixels, so the images are expected to be at least
-            // that size.
+            // that size. The outline is drawn over the image.
             gphs.DrawImage( _upImage, ClientRectangle, 0, 0, 62, 55, GraphicsUnit.Pixel, _imageAttribute);
+            gphs.DrawRectangle( _penBorder, ClientRectangle );
           }
           else
           {
@@ -163,6 +163,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           {
             _penBorder.Dispose();
             _penBorder = null;
+          }
+          if ( _imageAttribute != null )
+          {
+            _imageAttribute.Dispose();
+            _imageAttribute = null;
           }
         }
         base.Dispose( disposing );

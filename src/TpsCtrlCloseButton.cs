@@ -59,13 +59,18 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
         #region Methods
         /// <summary>
-        /// Only the base dispose runs here, so the images and the ImageAttributes are not released
-        /// by this class.
+        /// Releases the ImageAttributes. The images come from the resource manager and are not
+        /// released by this class.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             try
             {
+                if (disposing && _imageAttribute != null)
+                {
+                    _imageAttribute.Dispose();
+                    _imageAttribute = null;
+                }
                 base.Dispose(disposing);
             }
             catch (Exception ex)

@@ -101,6 +101,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             _penBorder.Dispose();
             _penBorder = null;
           }
+          if ( _imageAttribute != null )
+          {
+            _imageAttribute.Dispose();
+            _imageAttribute = null;
+          }
         }
         base.Dispose( disposing );
       }

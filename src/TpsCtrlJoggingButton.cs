@@ -16,12 +16,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             get
             {
-                // Every type other than Robot and MultiAxisMechUnit, including External, falls
-                // through to the single-axis image. OnPaint instead groups External with the
-                // multi-axis image.
+                // External shares the multi-axis image, as in OnPaint. Every type other than
+                // Robot, MultiAxisMechUnit and External falls through to the single-axis image.
                 if (this._mechUnitType == MechanicalUnitType.Robot)
                     return TpsMechUnitImage.TCPRobotButtonImage(false);
-                else if (this._mechUnitType == MechanicalUnitType.MultiAxisMechUnit)
+                else if (this._mechUnitType == MechanicalUnitType.MultiAxisMechUnit || this._mechUnitType == MechanicalUnitType.External)
                     return TpsMechUnitImage.ExtMultiAxisButtonImage(false);
                 else
                     return TpsMechUnitImage.ExtSingleAxisButtonImage(false);
@@ -34,7 +33,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 if (this._mechUnitType == MechanicalUnitType.Robot)
                     return TpsMechUnitImage.TCPRobotButtonImage(true);
-                else if (this._mechUnitType == MechanicalUnitType.MultiAxisMechUnit)
+                else if (this._mechUnitType == MechanicalUnitType.MultiAxisMechUnit || this._mechUnitType == MechanicalUnitType.External)
                     return TpsMechUnitImage.ExtMultiAxisButtonImage(true);
                 else
                     return TpsMechUnitImage.ExtSingleAxisButtonImage(true);

@@ -264,6 +264,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                             this._penCrossed.Dispose();
                             this._penCrossed = null;
                         }
+                        if (this._imageAttribute != null)
+                        {
+                            this._imageAttribute.Dispose();
+                            this._imageAttribute = null;
+                        }
                     }
                     base.Dispose(disposing);
                 }

@@ -137,6 +137,18 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 		#region Protected Methods
 
+		// Releases the ImageAttributes. The images come from the resource manager and are not
+		// released here.
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && _imageAttribute != null)
+			{
+				_imageAttribute.Dispose();
+				_imageAttribute = null;
+			}
+			base.Dispose(disposing);
+		}
+
         protected override void OnMouseDown(MouseEventArgs mouseEventArgs)
         {
 			try

@@ -494,6 +494,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				switch (_dclJogging.ActiveIncrement)
 				{
 					case IncrementalModeType.User:
+						// A step the unit does not have stays empty, so its row is left out
+						// instead of showing a preset step.
+						_joint_step = _linear_step = _reorient_step = _extAxisRev_step = _extAxisPris_step = string.Empty;
 						using (MechUnit mechUnit = new MechUnit(_dclJogging.ActiveMechUnit))
 						{
 							try
@@ -511,7 +514,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 							catch (GeneralException ex)
 							{
 								// Any error other than "step size not available" is passed on. The
-								// not-available case leaves the previous string in place.
+								// not-available case leaves the string empty.
 								if (ex.HResult != _hrStepSizeNotAvailable)
 								{
 									ExceptionHelp.ReThrowException(this, string.Format("GetUserDefINcStepSize of Axis for mechanical unit {0}", mechUnit.MechUnitInfo.Name), ex);
@@ -519,7 +522,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 							}
 
 							// Linear and reorient steps exist only for a TCP robot. For other
-							// units those strings keep whatever they held before.
+							// units those strings stay empty.
 							if (mechUnit.MechUnitInfo.Type == MechanicalUnitType.TcpRobot)
 							{
 								try

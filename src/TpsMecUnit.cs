@@ -411,7 +411,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					// Only a Limit change triggers a refresh; other data change reasons are
 					// ignored.
-					this._guiControl.Invoke(new EventHandler(_Jogging_ActiveMechUnitChanged), new object[2]);
+					this._guiControl.Invoke(new EventHandler(_Jogging_ActiveMechUnitDataChanged), new object[2]);
 				}
 			}
 			catch (Exception ex)

@@ -1321,7 +1321,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			{
 				// If reading the active unit failed, the empty-name MechUnitInfo created above is
 				// kept. In that case nothing is scrolled.
-				if (oldMechUnit.Name.Length > 0)
+				if (!string.IsNullOrEmpty(oldMechUnit.Name))
 				{
 					this.EraseLineToMechUnit(oldMechUnit);
 					// Scroll by exactly one panel step. The line to the active unit is erased at
@@ -1370,7 +1370,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 			try
 			{
-				if (oldMechUnit.Name.Length > 0)
+				if (!string.IsNullOrEmpty(oldMechUnit.Name))
 				{
 					this.EraseLineToMechUnit(oldMechUnit);
 					// Scrolling right moves the strip left by one panel step (155 pixels).
@@ -2417,7 +2417,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						}
 					}
 
-					wsd.Paint += new PaintEventHandler(dlg_Paint);
+					wsd.Paint -= new PaintEventHandler(dlg_Paint);
 					wsd.Dispose();
 					wsd = null;
 				}
@@ -2438,8 +2438,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// Change the width before showing dialog
 				if (this._mode == TpsQuickFormModes.Small)
 				{
-					this.Parent.Width = LARGE_WIDTH;
-					this.Parent.Invalidate();
+					this.Width = LARGE_WIDTH;
+					this.Invalidate();
 				}
 				this.ShowMsg(this.Parent, new MessageBoxEventHandler(this.GTPUMessageBox_Closed_Event),
 					this._tpsRM.GetString("QUICKSE_TXT_ERRCHANGEWOBJ"),

@@ -119,8 +119,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
         /// <summary>
         /// Undoes ITacSetup.Install. The unsubscribes mirror the subscribes, including the platform
-        /// condition, and they depend on _state being something other than Uninitialized. If _state
-        /// has since changed to Uninitialized, the handlers stay attached.
+        /// condition. They run whatever _state is now, because removing a handler that was never
+        /// attached does nothing.
         /// </summary>
         public void Uninstall()
         {
@@ -135,7 +135,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     _tpsExecute = null;
                 }
 
-                if (_state != StateType.Uninitialized)
+                if (_dclController != null)
                 {
                     _dclController.StateChange -= new StateChangeHandler(OnStateChange);
                     _dclController.OperatingModeChange -= new OperatingModeChangeHandler(OnOperatingModeChange);
@@ -245,8 +245,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     _state = _dclController.State;
 
                     // In system failure, nothing beyond the controller is created and no events
-                    // are subscribed. Uninstall checks the same _state, so the unsubscribes match
-                    // the subscribes only if the state is re-read consistently.
+                    // are subscribed.
                     if (_state != StateType.Uninitialized)
                     {
                         try

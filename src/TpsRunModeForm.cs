@@ -304,7 +304,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				      {
 				      	ctrlCur = this._cmdCycle;
 				      }
-				      this._prevCtrl = _GetActiveButton();
+				      // The controller already holds the new cycle, so the line to erase is the other button's.
+				      this._prevCtrl = ctrlCur == this._cmdCont ? this._cmdCycle : this._cmdCont;
 						((TpsCtrlPicButtonEx)this.QuickBarButton).UpImage = ctrlCur.UpImage;
 						((TpsCtrlPicButtonEx)this.QuickBarButton).DownImage = ctrlCur.DownImage == null ? ctrlCur.UpImage : ctrlCur.DownImage;
 				      this._DrawLineAndErasePrev(this._prevCtrl, ctrlCur);

@@ -438,8 +438,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// Images are scaled to 30 by 25 pixels; their order fixes the ImageIndex values
 				// used for run state.
 				statusIcons.ImageSize = new System.Drawing.Size(30,25);
-				statusIcons.Images.Add(_tpsRM.GetImage("InstantStop.png"));
 				statusIcons.Images.Add(_tpsRM.GetImage("InstantRun.png"));
+				statusIcons.Images.Add(_tpsRM.GetImage("InstantStop.png"));
 				_listView.SubItemsImageList = statusIcons;
 			}
 			catch (DRAVEVIO.Robotics.GeneralException ex)
@@ -649,7 +649,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 										// mastership of the program pointer.
 										taskItem.State = TaskSelectionState.UserSelectable;
 										_dclController.RequestMaster(DRAVEVIO.Robotics.Dcl.MastershipResource.ProgramPointer);
-										_dclRapid.SetTaskSelectionState(taskItem.Name, taskItem.State);
+										try
+										{
+											_dclRapid.SetTaskSelectionState(taskItem.Name, taskItem.State);
+										}
+										finally
+										{
+											_dclController.ReleaseMaster(DRAVEVIO.Robotics.Dcl.MastershipResource.ProgramPointer);
+										}
 									}
 									item.Checked = false;
 									item.Enabled = false;

@@ -37,6 +37,23 @@ namespace QuickSet.Tests
         }
 
         [Fact]
+        public void UserIncrementLeavesOutStepsTheUnitDoesNotHave()
+        {
+            using (var p = new Pendant("increment = Small"))
+            using (Jogging jogging = Jogging.CreateDclJogging())
+            {
+                jogging.ActiveMechUnit = jogging.GetMechUnits().Single(u => u.Name == "TRACK_1");
+                var menu = p.Open(1);
+                Pendant.Press(menu.Controls.Cast<Control>().Single(c => c.Text == "Show values"));
+                var list = menu.Controls.OfType<ListView>().Single();
+                Assert.Equal(3, list.Items.Count);
+
+                Pendant.Press(menu.Controls.OfType<TpsCtrlPicButtonEx>().Single(b => IncrementalModeType.User.Equals(b.Tag)));
+                Assert.Equal(new[] { "Axes" }, list.Items.Cast<DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem>().Select(i => i.Text));
+            }
+        }
+
+        [Fact]
         public void UserIncrementOutOfRangeGivesMessageAndKeepsValue()
         {
             string previous = Environment.GetEnvironmentVariable("QUICKSET_CONTROLLER");

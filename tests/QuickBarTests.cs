@@ -21,6 +21,8 @@ namespace QuickSet.Tests
                 Assert.Equal("TpsRunModeForm", p.Menu.GetType().Name);
                 Pendant.Press(p.BarButtons[4]);
                 Assert.Equal("TpsSpeedForm", p.Menu.GetType().Name);
+                p.Menu.Height += 40;
+                Assert.Equal(p.Menu.Height, p.Bar.Height);
                 Pendant.Press(p.BarButtons[4]);
                 Assert.Null(p.Menu);
 

@@ -24,6 +24,7 @@ namespace QuickSet.Tests
 
                 Pendant.Press(Choice(p.Menu, "Single cycle"));
                 Assert.Equal(ExecutionCycle.SIMPLE_CYCLE, new Rapid().ExecutionCycle);
+                Assert.True(Marked(p.Menu, "Single cycle") && !Marked(p.Menu, "Continuous"));
                 Assert.Same(images.GetImage("TpsQuickSetStartCycle.png"), barButton.UpImage);
                 Pendant.Press(barButton);                       // close, reopen
                 Assert.Null(p.Menu);
@@ -36,6 +37,9 @@ namespace QuickSet.Tests
                 Pendant.Press(barButton);
                 menu = p.Open(2);
                 Assert.True(Marked(menu, "Continuous") && !Marked(menu, "Single cycle"));
+
+                new Rapid().ExecutionCycle = ExecutionCycle.SIMPLE_CYCLE;     // changed elsewhere
+                Assert.True(Marked(menu, "Single cycle") && !Marked(menu, "Continuous"));
             }
         }
 

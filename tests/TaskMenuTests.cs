@@ -1,7 +1,10 @@
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Dcl.Rapid;
 using DRAVEVIO.Robotics.Tps.Controls;
+using DRAVEVIO.Robotics.Tps.Resources;
 using Xunit;
 using TpsListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
 using TpsListViewItem = DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem;
@@ -17,6 +20,18 @@ namespace QuickSet.Tests
         private static TpsListViewItem Item(TpsQuickSetBase menu, string task)
         {
             return menu.Controls.OfType<TpsListView>().Single().Items.Cast<TpsListViewItem>().Single(i => i.Text == task);
+        }
+
+        /// <summary>Whether the task's status icon is the named picture, as the list's image list holds it.</summary>
+        private static bool Shows(TpsQuickSetBase menu, string task, string picture)
+        {
+            TpsListView list = menu.Controls.OfType<TpsListView>().Single();
+            var icons = (ImageList)typeof(TpsListView).GetField("_subItemsImageList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+            var expected = new ImageList { ImageSize = icons.ImageSize };
+            expected.Images.Add(new TpsResourceManager().GetImage(picture));
+            var shown = (Bitmap)icons.Images[Item(menu, task).SubItems[1].ImageIndex];
+            var wanted = (Bitmap)expected.Images[0];
+            return Enumerable.Range(0, shown.Width * shown.Height).All(i => shown.GetPixel(i % shown.Width, i / shown.Width) == wanted.GetPixel(i % shown.Width, i / shown.Width));
         }
 
         /// <summary>Taps the task's row as a finger would.</summary>
@@ -68,10 +83,11 @@ namespace QuickSet.Tests
                 TpsQuickSetBase menu = p.Open(5);
                 int stops = 0;
                 rapid.ExecutionChange += delegate { stops++; };
-                Assert.Equal(0, Item(menu, "T_ROB1").SubItems[1].ImageIndex);
+                Assert.True(Shows(menu, "T_ROB1", "InstantRun.png"));
 
                 JogKeyTests.Press(p.Window, Keys.F6);
                 Assert.Equal(new[] { -1, 1, 1 }, new[] { "T_BG", "T_ROB1", "T_SYNC" }.Select(t => Item(menu, t).SubItems[1].ImageIndex));
+                Assert.True(Shows(menu, "T_ROB1", "InstantStop.png"));
                 Assert.All(menu.Controls.OfType<TpsListView>().Single().Items.Cast<TpsListViewItem>(), i => Assert.False(i.Enabled));
                 JogKeyTests.Press(menu, Keys.F6);
                 Assert.Equal(1, stops);

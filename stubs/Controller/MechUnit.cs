@@ -236,9 +236,11 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
             set { Unit.Supervision = value; }
         }
 
+        /// <summary>The system parameter that allows jog supervision: on for every simulated unit,
+        /// whether JogSupervisionEnabled is switched on or off.</summary>
         public bool JogSupervisionStatus
         {
-            get { return Unit.Supervision; }
+            get { return true; }
         }
 
         /// <summary>Axis steps exist for every unit, linear and reorient steps only for robot-like units.</summary>
