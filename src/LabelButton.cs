@@ -216,8 +216,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           {
             imageTop      = imageIndent;
           }
-          Rectangle sourceRect  = new Rectangle( imageIndent, imageTop, imageWH, imageWH );
-          gphs.DrawImage( _image, sourceRect, 0, 0, _image.Width, _image.Height, GraphicsUnit.Pixel, _imageAttribute );
+          Rectangle iconRect  = new Rectangle( imageIndent, imageTop, imageWH, imageWH );
+          gphs.DrawImage( _image, iconRect, 0, 0, _image.Width, _image.Height, GraphicsUnit.Pixel, _imageAttribute );
           // With an icon, the text left edge is kept at or after 2+4+24 = 30 pixels.
           indent         += imageIndent + imageWH;
         }
@@ -228,12 +228,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
         // Centres the text within Width-4 but never left of indent. Text 60 wide on a 129-wide
         // button starts at 32.5.
-        float textLeft   = ((float)maxWidth-textSize.Width)/2.0f;
+        float textLeft   = (maxWidth-textSize.Width)/2.0f;
         if ( textLeft < indent )
         {
           textLeft       = indent;
         }
-        float textTop    = ((float)maxHeight-textSize.Height)/2.0f;
+        float textTop    = (maxHeight-textSize.Height)/2.0f;
+
         if ( textTop < indentTop )
         {
           textTop        = indentTop;

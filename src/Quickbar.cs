@@ -81,7 +81,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		private void OptionUI_Resize(object sender, EventArgs e)
 		{
 			try{
-				// Increase the with if the new option ui is larger.. move again
+				// Widen the bar to the option panel plus the button column, then move it again
+
 				Width = _optionUI.Width + DRAVEVIO.Robotics.Tps.Controls.Quickbar.DEFAULT_WIDTH;
 				// The bar follows the option panel's height too, as in ShowOption.
 				Height = _optionUI.Height;
@@ -152,11 +153,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		public void AddButton(Control button)
 		{
 			try{
-				int xLoc; // X - Position on buttonbar
 				int yLoc = 0; // Y - Position on buttonbar
-				// xLoc is computed but not used; each button is stretched to the full bar width
-				// instead.
-				xLoc = (Width - button.Width)/2;
+
 				// Buttons stack top to bottom: each new one starts at the Bottom of the last added
 				// control, so the order of calls sets the order on screen.
 				if(_pnlButtons.Controls.Count > 0) {
@@ -207,7 +205,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// Add the optionui form...
 				this.Controls.Add(_optionUI);
 
-				// Increase the with if the new option ui is larger.. move again
+				// Widen the bar to the option panel plus the button column, then move it again
+
 				this.Width = _optionUI.Width + DRAVEVIO.Robotics.Tps.Controls.Quickbar.DEFAULT_WIDTH;
 				// The bar takes the option panel's height, which can be taller or shorter than the
 				// button column.

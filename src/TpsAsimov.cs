@@ -88,11 +88,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         System.Drawing.Rectangle r = new System.Drawing.Rectangle(0, 0, 0, 0);
         // Translate the button dimensions to screen coordinates
         r = sender.RectangleToScreen(sender.ClientRectangle);
-        // Calculate the pixels from the botton of the button to the botton of the form
-        int bottonDif = (r.Y + sender.Height / 2) - QuickB.Top;
-        // Send the height of the form and the distance from the bottom of the button to the bottom of the form to
-        // the create def
-        TpsQuickSetBase.TpsQuickBarInfo tpsQuickBarInfo = new TpsQuickSetBase.TpsQuickBarInfo(bottonDif, QuickB.Left, QuickB.Top, 384);
+        // Vertical centre of the button, relative to the quick bar's top
+        int qbarY = (r.Y + sender.Height / 2) - QuickB.Top;
+        // Pass the offset and the bar position to the quick bar info
+        TpsQuickSetBase.TpsQuickBarInfo tpsQuickBarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qbarY,
+ QuickB.Left, QuickB.Top, 384);
         // The panel opens in Small mode with a height of 384, matching the fixed height in
         // TpsQuickSetBase.
         _qfrm = new TpsAsimovForm(_dclController, TpsQuickSetBase.TpsQuickFormModes.Small, tpsQuickBarInfo);

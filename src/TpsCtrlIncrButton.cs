@@ -53,7 +53,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
         }
 
-        // Getter and Setter for the IncrementalModeType property
+        // Getter and Setter for the IncrementalMode property
+
         public IncrementalModeType IncrementalMode
         {
             get { return _incrementalModeType; }

@@ -194,10 +194,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					// This is true when the pointer is currently inside. The control repaints only
 					// when this changes while the button is held, so dragging out shows the normal
 					// image and dragging back in shows the pressed one.
-					bool mouseInOld = ClientRectangle.Contains(mouseEventArgs.X, mouseEventArgs.Y);
-					if( mouseInOld != _mouseIn )
+					bool mouseIn = ClientRectangle.Contains(mouseEventArgs.X, mouseEventArgs.Y);
+					if( mouseIn != _mouseIn )
 					{
-						_mouseIn = mouseInOld;
+						_mouseIn = mouseIn;
+
 						Invalidate();
 					}
 				}

@@ -150,7 +150,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				senderBounds = sender.RectangleToScreen (sender.ClientRectangle);
 
 				// Calculate the coordinates for the arrow of the option ui, need to be a little tricky here...
-				int arrow_midy = (int) (senderBounds.Y + sender.Height / 2 - QuickB.Top);
+				int arrow_midy = senderBounds.Y + sender.Height / 2 - QuickB.Top;
+
 
 				// Create quickformbar info
 				DRAVEVIO.Robotics.Tps.Controls.TpsQuickSetBase.TpsQuickBarInfo barInfo =

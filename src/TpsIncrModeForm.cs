@@ -788,7 +788,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdNoIncr.DownImage = null;
 				_cmdNoIncr.Text = _tpsRM.GetString("QUICKSE_TXT_NOINC");
 				// Buttons are centred within the left 250 pixels.
-				_cmdNoIncr.Location = new Point((250 - _cmdNoIncr.Width) / 2, top);
+				_cmdNoIncr.Location = new Point((Width_Col - _cmdNoIncr.Width) / 2, top);
 				_cmdNoIncr.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.Right;
 				_cmdNoIncr.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.Right;
 				_cmdNoIncr.ConnectionLineWidth = BorderWidth;
@@ -802,7 +802,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdSmall.UpImage = _tpsRM.GetImage("TpsQuickSetIncrSmallUp.png");
 				_cmdSmall.DownImage = null;
 				_cmdSmall.Text = _tpsRM.GetString("QUICKSE_TXT_SMALLINC");
-				_cmdSmall.Location = new Point((250 - _cmdSmall.Width) / 2, top + buttonHeight + spacing);
+				_cmdSmall.Location = new Point((Width_Col - _cmdSmall.Width) / 2, top + buttonHeight + spacing);
 				_cmdSmall.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.Right;
 				_cmdSmall.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.Right;
 				_cmdSmall.ConnectionLineWidth = BorderWidth;
@@ -816,7 +816,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdMedium.UpImage = _tpsRM.GetImage("TpsQuickSetIncrMediumUp.png");
 				_cmdMedium.DownImage = null;
 				_cmdMedium.Text = _tpsRM.GetString("QUICKSE_TXT_MEDIUMINC");
-				_cmdMedium.Location = new Point((250 - _cmdMedium.Width) / 2, top + 2 * buttonHeight + 2 * spacing);
+				_cmdMedium.Location = new Point((Width_Col - _cmdMedium.Width) / 2, top + 2 * buttonHeight + 2 * spacing);
 				_cmdMedium.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.Right;
 				_cmdMedium.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.Right;
 				_cmdMedium.ConnectionLineWidth = BorderWidth;
@@ -830,7 +830,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdLarge.UpImage = _tpsRM.GetImage("TpsQuickSetIncrLargeUp.png");
 				_cmdLarge.DownImage = null;
 				_cmdLarge.Text = _tpsRM.GetString("QUICKSE_TXT_LARGEINC");
-				_cmdLarge.Location = new Point((250 - _cmdLarge.Width) / 2, top + 3 * buttonHeight + 3 * spacing);
+				_cmdLarge.Location = new Point((Width_Col - _cmdLarge.Width) / 2, top + 3 * buttonHeight + 3 * spacing);
 				_cmdLarge.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.Right;
 				_cmdLarge.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.Right;
 				_cmdLarge.ConnectionLineWidth = BorderWidth;
@@ -844,7 +844,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdUserDef.UpImage = _tpsRM.GetImage("TpsQuickSetIncrUserUp.png");
 				_cmdUserDef.DownImage = null;
 				_cmdUserDef.Text = _tpsRM.GetString("QUICKSE_TXT_USERINC");
-				_cmdUserDef.Location = new Point((250 - _cmdUserDef.Width) / 2, top + 4 * buttonHeight + 4 * spacing);
+				_cmdUserDef.Location = new Point((Width_Col - _cmdUserDef.Width) / 2, top + 4 * buttonHeight + 4 * spacing);
 				_cmdUserDef.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.Right;
 				_cmdUserDef.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.Right;
 				_cmdUserDef.ConnectionLineWidth = BorderWidth;
@@ -878,7 +878,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				Controls.Add(_listView);
 
 				_numpad = new TpsCtrlNumPadWrapper();
-				_numpad.Location = new Point(320 - _numpad.Width, Height - _numpad.Height - 8);
+				_numpad.Location = new Point(Width_QuickSetSmall - _numpad.Width, Height - _numpad.Height - 8);
 				AnchorLeftAdd(_numpad);
 				Controls.Add(_numpad);
 				_numpad.Visible = false;
@@ -891,7 +891,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				_userIncrDescrLbl = new Label();
 				_userIncrDescrLbl.Text = _tpsRM.GetString("QUICKSE_TXT_INCDESC");
-				_userIncrDescrLbl.Size = new Size(320 - top, 25);
+				_userIncrDescrLbl.Size = new Size(Width_QuickSetSmall - top, 25);
 				_userIncrDescrLbl.Font = TpsFont.Font10b;
 				_userIncrDescrLbl.Location = new Point(8, top + _listView.Height + spacing);
 				AnchorLeftAdd(_userIncrDescrLbl);
@@ -902,7 +902,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_lblAngleUnitText = new Label();
 				_lblAngleUnitText.Font = TpsFont.Font10b;
 				_lblAngleUnitText.Text = _tpsRM.GetString("VIEWJOG_FORMAT_UNIT");
-				_lblAngleUnitText.Size = new Size(320 - top, 25);
+				_lblAngleUnitText.Size = new Size(Width_QuickSetSmall - top, 25);
 				_lblAngleUnitText.Location = new Point(8, top + _listView.Height + spacing + 50);
 				AnchorLeftAdd(_lblAngleUnitText);
 				Controls.Add(_lblAngleUnitText);

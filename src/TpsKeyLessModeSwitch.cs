@@ -35,9 +35,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 _dclController.OperatingModeChange
                     += new Controller.OperatingModeChangeHandler(OnOperatingModeChange);
             }
-            catch (GeneralException dclGeneralExcetion)
+            catch (GeneralException dclGeneralException
+)
             {
-                ExceptionHelp.ReThrowException(this, "TpsKeyLessModeSwitch", dclGeneralExcetion);
+                ExceptionHelp.ReThrowException(this, "TpsKeyLessModeSwitch", dclGeneralException
+);
             }
             catch (Exception exc)
             {

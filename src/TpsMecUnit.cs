@@ -201,14 +201,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			{
 				// Drawing goes straight onto the passed bitmap, so the caller's image is changed
 				// and must be restored with RestoreImage to remove the frame.
-				Graphics g = Graphics.FromImage(img);
-
-				using (g)
+				using (Graphics g = Graphics.FromImage(img))
 				{
                     // Two nested one-pixel rectangles give a two-pixel frame. Width - 1 keeps the
                     // right edge inside the bitmap, because DrawRectangle covers width + 1 pixels.
-                    g.DrawRectangle(this._penCoordRect, 0, 0, img.Width - 1, img.Height - 2); //size on rectangle width down is minus 1 because of size.
-					g.DrawRectangle(this._penCoordRect, 1, 1, img.Width - 3, img.Height - 4); //size on rectangle width down is minus 3 because of size.
+                    g.DrawRectangle(this._penCoordRect, 0, 0, img.Width - 1, img.Height - 2);
+					g.DrawRectangle(this._penCoordRect, 1, 1, img.Width - 3, img.Height - 4);
 				}
 			}
 			catch (GeneralException ge)
@@ -348,10 +346,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					Robotics.Dcl.Motion.MechUnitInfo unitInfo = this._dclJogging.ActiveMechUnit;
 
-					Robotics.Controllers.MotionDomain.MechanicalUnitType Type = unitInfo.Type;
-
 					// set the new button image
-					switch (Type)
+					switch (unitInfo.Type)
 					{
 						case Robotics.Controllers.MotionDomain.MechanicalUnitType.ExternalSingleAxis:
 							this.UpImage = TpsMechUnitImage.ExtSingleAxisButtonImage(false);
@@ -388,7 +384,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					if (this.Button != null)
 					{
-						//Change for SR1.1
+
 						((TpsCtrlPicButtonEx)(this.Button)).UpImage = base.UpImage;
 						((TpsCtrlPicButtonEx)(this.Button)).DownImage = base.DownImage;
 					}

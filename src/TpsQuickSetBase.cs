@@ -136,12 +136,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     private SolidBrush _brush = new SolidBrush(DRAVEVIO_BG_Head_B);
     private Font _textFont = TpsFont.Font12b;
     /// <summary>
-    /// The difference of 320 pixels between LARGE_WIDTH and SMALL_WIDTH is the shift hard-coded in
-    /// _adjustControls.
+    /// The difference of 320 pixels between LARGE_WIDTH and SMALL_WIDTH, Width_QuickSetSmall, is the
+    /// shift that _adjustControls applies.
     /// </summary>
     protected const int LARGE_WIDTH = 570;
     protected const int SMALL_WIDTH = 250;
-    // Width of one column, and x where the right column starts in the Large layout.
+    // Width of one column, and (Width_QuickSetSmall) x where the right column starts in the Large layout.
+
     protected const int Width_Col = SMALL_WIDTH;
     protected const int Width_QuickSetSmall = LARGE_WIDTH - SMALL_WIDTH;
     private TpsQuickFormModes _mode = TpsQuickFormModes.Small;
@@ -520,11 +521,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
           // This runs on every non-first call. Calling it twice in the same mode shifts the
           // controls twice.
-          adj = -320;
+          adj = -Width_QuickSetSmall;
         }
         if (_mode == TpsQuickFormModes.Large)
         {
-          adj = 320;
+          adj = Width_QuickSetSmall;
         }
         // Adjust control positions
         foreach (Control c in _anchorRightCtrls)

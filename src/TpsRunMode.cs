@@ -11,15 +11,13 @@ using DRAVEVIO.Robotics.Tps.Resources;
 
 namespace DRAVEVIO.Robotics.Tps.Controls  {
 			///<summary>
-			///Class that holds the control itself
+			/// Quick-bar entry for the run mode. It keeps the toolbar icon in step with the
+			/// controller's execution cycle and opens a TpsRunModeForm to change it.
 			///</summary>
 			public class TpsRunMode : TpsQuickObject
 			{
-				/// <summary>
-				/// Quick-bar entry for the run mode. It keeps the toolbar icon in step with the
-				/// controller's execution cycle and opens a TpsRunModeForm to change it.
-				/// </summary>
 				private TpsResourceManager _tpsRM;
+
 				private Rapid  _dclRapid;
 				private Controller _dclController;
 				private TpsRunModeForm     _qfrm;

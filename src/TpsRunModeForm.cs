@@ -195,7 +195,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				      // button height 60, the cycle button's top is (300-180)/2 = 60 and the
 				      // continuous button's top is (300+60)/2 = 180. That leaves a one-button gap
 				      // between them.
-				      this._cmdCycle.Location = new System.Drawing.Point((250 - this._cmdCycle.Width) / 2, (this.Height - 3 * this._cmdCycle.Height) / 2);
+				      this._cmdCycle.Location = new System.Drawing.Point((Width_Col - this._cmdCycle.Width) / 2, (this.Height - 3 * this._cmdCycle.Height) / 2);
 				      this._cmdCycle.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.DOWN;
 				      this._cmdCycle.ConnectionLineWidth = this.BorderWidth;
 				      this._cmdCycle.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.MIDDLE_RIGHT;
@@ -212,7 +212,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				      _cmdCont.UpImage = _tpsRM.GetImage("TpsQuickSetStartContinous.png");
 				      _cmdCont.DownImage = null;
 				      _cmdCont.Text = _tpsRM.GetString("QUICKSE_TXT_RUN");
-				      _cmdCont.Location = new System.Drawing.Point((250 - this._cmdCont.Width) / 2, (this.Height + this._cmdCycle.Height) / 2);
+				      _cmdCont.Location = new System.Drawing.Point((Width_Col - this._cmdCont.Width) / 2, (this.Height + this._cmdCycle.Height) / 2);
 				      _cmdCont.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.DOWN;
 				      _cmdCont.ConnectionLineWidth = this.BorderWidth;
 				      _cmdCont.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.MIDDLE_RIGHT;
@@ -240,14 +240,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				  {
 				    // Set only after RequestMaster has returned, so the finally block releases
 				    // mastership only when it was actually taken.
-				    bool masterRegReq = false;
+				    bool masterRequested
+ = false;
 				    try 
 				    {
 				      // Request ROBOT mastership when running in auto mode
 				      if (_dclController.OperatingMode == Controller.OperatingModeType.AUTO) 
 				      {
 				        _dclController.RequestMaster(MastershipResource.ROBOT);
-				        masterRegReq = true;
+				        masterRequested
+ = true;
 				      }
 				      // Outside AUTO the cycle is set without requesting mastership.
 				      _dclRapid.ExecutionCycle = cycle;
@@ -264,7 +266,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				    }
 				    finally 
 				    {
-				      if (masterRegReq) 
+				      if (masterRequested
+) 
 				      {
 				        _dclController.ReleaseMaster(MastershipResource.ROBOT);
 				      }

@@ -84,8 +84,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				// This is the vertical middle of the pressed button, measured from the quick bar's
 				// top. For example, screen Y 200, height 60 and QuickB.Top 50 give 180.
-				int highX = qsButtonRect.Y + sender.Height / 2 - QuickB.Top;
-				TpsQuickSetBase.TpsQuickBarInfo qbarInfo = new TpsQuickSetBase.TpsQuickBarInfo(highX, 
+				int qbarY = qsButtonRect.Y + sender.Height / 2 - QuickB.Top;
+				TpsQuickSetBase.TpsQuickBarInfo qbarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qbarY, 
+
 																QuickB.Left, QuickB.Top, 384);
 
 				// create a speed form

@@ -116,14 +116,15 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			try
 			{
 				// sender is TpsQuickPictureBoxEx where the URL is specifed in QuickBar.xml
-				// QuickBarButton is the TpsQuickCtrl
+				// QuickB is the TpsQuickCtrl
 
 				// Form height is 384
 				Rectangle qsButtonRect = new Rectangle(0, 0, 0, 0);
 				qsButtonRect = sender.RectangleToScreen(sender.ClientRectangle);
 
-				int highX = qsButtonRect.Y + sender.Height / 2 - QuickB.Top;
-				TpsQuickSetBase.TpsQuickBarInfo qbarInfo = new TpsQuickSetBase.TpsQuickBarInfo(highX, 
+				int qbarY = qsButtonRect.Y + sender.Height / 2 - QuickB.Top;
+				TpsQuickSetBase.TpsQuickBarInfo qbarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qbarY, 
+
 					QuickB.Left, QuickB.Top, 384);
 
 				// Previously having quick set buttons was handle by "a singleton quickset form shared
@@ -136,7 +137,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_qfrm = new TpsStepModeForm(_dclRapid, _dclController, _displayMode, qbarInfo);
 
 				// The layout logic of a QuickBar form (The slide-out menu buttons for StepIn, Goto..etc) requires
-				// the calling button (StepIn/Goto) which is stored in the QuickBase.QuickBarControl property 
+				// the calling button (StepIn/Goto) which is stored in the TpsQuickSetBase.QuickBarButton property 
+
 				// This is then used to locate current button.Y location and place the 
 				// QuickBar slideout menu at appropriate location.
 

@@ -162,11 +162,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				Point ptLineEndSec = new Point(Width - RightBorderOffset,
 					ptLineEndFirst.Y);
 				Point ptLineEndThird = new Point(ptLineEndSec.X, _tpsQuickBarInfo.QBarConnectY);
-				Point ptLineEndForth = new Point(Width, ptLineEndThird.Y);
+				Point ptLineEndFourth
+ = new Point(Width, ptLineEndThird.Y);
 
 				Point[] pointList;
 				pointList = new Point[4] { ptLineEndFirst, ptLineEndSec,
-					ptLineEndThird, ptLineEndForth };
+					ptLineEndThird, ptLineEndFourth
+ };
 				btn.ConnectionLineColor = color;
 				DrawLine(color, pointList);
 			}
@@ -230,7 +232,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// The button is centered horizontally in a fixed width of 250, not in the form's
 				// actual Width.
 				_cmdStepIn.Location = new Point(
-					(250 - _cmdStepIn.Width) / 2, top);
+					(Width_Col - _cmdStepIn.Width) / 2, top);
 				// TpsQuickSetBase BackgrounCtrl Layout
 				_cmdStepIn.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.bottom;
 				_cmdStepIn.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.right;
@@ -249,7 +251,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdStepOut.DownImage = null;
 				_cmdStepOut.Text = _tpsRM.GetString("QUICKSE_TXT_STEPOUT");
 				_cmdStepOut.Location = new Point(
-					(250 - _cmdStepOut.Width) / 2, top + cmdSizeHeight + 2 * vOffset);
+					(Width_Col - _cmdStepOut.Width) / 2, top + cmdSizeHeight + 2 * vOffset);
 				// TpsQuickSetBase BackgrounCtrl Layout
 				_cmdStepOut.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.bottom;
 				_cmdStepOut.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.right;
@@ -266,7 +268,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdStepOver.DownImage = null;
 				_cmdStepOver.Text = _tpsRM.GetString("QUICKSE_TXT_STEPOVER");
 				_cmdStepOver.Location = new Point(
-					(250 - _cmdStepOver.Width) / 2, top + 2 * cmdSizeHeight + 2 * 2 * vOffset);
+					(Width_Col - _cmdStepOver.Width) / 2, top + 2 * cmdSizeHeight + 2 * 2 * vOffset);
 				// TpsQuickSetBase BackgrounCtrl Layout
 				_cmdStepOver.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.bottom;
 				_cmdStepOver.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.right;
@@ -283,7 +285,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_cmdNextMove.DownImage = null;
 				_cmdNextMove.Text = _tpsRM.GetString("QUICKSE_TXT_STEPNEXT");
 				_cmdNextMove.Location = new Point(
-					(250 - _cmdNextMove.Width) / 2, top + 3 * cmdSizeHeight + 2* 3 * vOffset);
+					(Width_Col - _cmdNextMove.Width) / 2, top + 3 * cmdSizeHeight + 2* 3 * vOffset);
 				// TpsQuickSetBase BackgrounCtrl Layout
 				_cmdNextMove.TextPos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExTextPos.bottom;
 				_cmdNextMove.ConnectionLinePos = TpsCtrlPicButtonEx.TpsCtrlPicButtonExConnectionLinePos.right;
