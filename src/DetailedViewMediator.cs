@@ -448,7 +448,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			bool releaseMaster = false;
 			CoordinateSystemType current;
-			// The initial value only satisfies definite assignment; the catch paths never read it.
 			CoordinateSystemType requested = CoordinateSystemType.GLOBAL;
 
 			try
@@ -819,11 +818,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			{              
 				// Steps of 10 may not go above 100; for example, 95 plus 10 gives 105 and is
 				// ignored, so 95 stays at 95.
-				int ein = (_dclJogging.SpeedRatio+10);
-				if(ein<101)
+				int newSpeedRatio = (_dclJogging.SpeedRatio+10);
+				if(newSpeedRatio<101)
 				{
-					_dclJogging.SpeedRatio = ein;
-					_panelDetails.SpeedRatio = ein; 
+					_dclJogging.SpeedRatio = newSpeedRatio;
+					_panelDetails.SpeedRatio = newSpeedRatio;
 				}
 			}
 			catch (Exception ex)
@@ -837,12 +836,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			try
 			{             
 				// The speed must stay above zero; for example, 10 minus 10 gives 0 and is ignored,
-				// so the lowest reachable value is the last one above 10.
-				int ein = (_dclJogging.SpeedRatio-10);
-				if(ein>0)
+				// so 10 stays at 10, while 15 can still step down to 5.
+				int newSpeedRatio = (_dclJogging.SpeedRatio-10);
+				if(newSpeedRatio>0)
 				{
-   					_dclJogging.SpeedRatio = ein;
-					_panelDetails.SpeedRatio = ein; 
+   					_dclJogging.SpeedRatio = newSpeedRatio;
+					_panelDetails.SpeedRatio = newSpeedRatio;
 				}
 			}
 			catch (Exception ex)

@@ -234,7 +234,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           textLeft       = indent;
         }
         float textTop    = (maxHeight-textSize.Height)/2.0f;
-
         if ( textTop < indentTop )
         {
           textTop        = indentTop;

@@ -275,11 +275,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           button.MarginX = marginX;
         }
 
-        int left  = SizeX - (_buttonsMode.Count * size.Width) - marginX;
-        int left2 = SizeX - (_buttonsCoord.Count * size.Width) - marginX;
+        int leftMode  = SizeX - (_buttonsMode.Count * size.Width) - marginX;
+        int leftCoord = SizeX - (_buttonsCoord.Count * size.Width) - marginX;
 
-        LayoutButtons(_buttonsMode, left, ModeY);
-        LayoutButtons(_buttonsCoord, left2, marginY);
+        LayoutButtons(_buttonsMode, leftMode, ModeY);
+        LayoutButtons(_buttonsCoord, leftCoord, marginY);
 
         _buttonIncrement = new TpsCtrlIncrButton();
         _buttonIncrement.Location = new System.Drawing.Point(10
@@ -581,8 +581,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         // The button of the previous system is deselected before the new one is selected, so at
         // most one coordinate button is shown as selected. If no button matches, the active value
         // still changes but nothing is shown as selected.
-        CoordinateSystemType current = _activeCoordinateSystem;
-        JogButton button = GetButton(current);
+        JogButton button = GetButton(_activeCoordinateSystem);
         if (button != null)
           button.Selected = false;
 
@@ -606,10 +605,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       try
       {
         // deselect old one
-        MotionModeType current = _activeMotionMode;
         // The mode passed in last time is looked up again. Before the first call, this is the
         // default value of MotionModeType.
-        JogButton button = GetButton(current);
+        JogButton button = GetButton(_activeMotionMode);
         if (button != null)
           button.Selected = false;
 

@@ -94,14 +94,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             get
             {
-                MotionModeType[] motionModeTypeArray = new MotionModeType[0];
+                MotionModeType[] validModes = new MotionModeType[0];
                 try
                 {
                     // An empty array is returned if the cache lookup fails with an exception that
                     // GenerateException does not rethrow. A GeneralException is handed to
                     // ReThrowException instead.
                     MechUnit mechUnit = this._iMechUnitsCache.GetMechUnit(this._mechUnitInfo);
-                    motionModeTypeArray = mechUnit.GetValidMotionModes();
+                    validModes = mechUnit.GetValidMotionModes();
                 }
                 catch (GeneralException generalException)
                 {
@@ -111,7 +111,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 {
                     ExceptionHelp.GenerateException(this, "get MotionModes", exception);
                 }
-                return motionModeTypeArray;
+                return validModes;
             }
         }
 
@@ -402,7 +402,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
             catch (Exception exception)
             {
-                ExceptionHelp.HandleException((object)this, "OnPaint", exception);
+                ExceptionHelp.HandleException(this, "OnPaint", exception);
             }
         }
 
@@ -1056,7 +1056,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             get
             {
-                Point point;
                 try
                 {
                     // The point is the top-centre of the unit button in panel coordinates. It is
@@ -1064,14 +1063,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     // button.
                     this._connectionPoint.X = this._buttonMechUnit.Location.X + (this._buttonMechUnit.Width / 2);
                     this._connectionPoint.Y = this._buttonMechUnit.Location.Y;
-                    point = this._connectionPoint;
+                    return this._connectionPoint;
                 }
                 catch (Exception exception)
                 {
                     ExceptionHelp.GenerateException(this, "get ConnectionPoint", exception);
                     throw;
                 }
-                return point;
             }
         }
 
@@ -1252,8 +1250,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 // null name throws here and is reported, and the method then returns null.
                 if (dataName.Length > 6)
                 {
-                    string substring = dataName.Substring(0, 5);
-                    formattedDataName = substring + "...";
+                    formattedDataName = dataName.Substring(0, 5) + "...";
                 }
             }
             catch (Exception exception)
@@ -1273,7 +1270,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         public event EventHandler MovePanelRightClick;
 
         /// <summary>
-        /// Event is triggered by eventHandler MovePanleRightClcik
+        /// Event is triggered by eventHandler BtnMovePanelRight_Click
         /// </summary>
         /// <param name="sender">The object which faise the event.</param>
         /// <param name="e"> The eventargument zero and enpty</param>
@@ -1300,7 +1297,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         public event EventHandler MovePanelLeftClick;
 
         /// <summary>
-        /// Event is triggered by eventHandler MovePanleLeftClcik
+        /// Event is triggered by eventHandler BtnMovePanelLeft_Click
         /// </summary>
         /// <param name="sender">The object which faise the event.</param>
         /// <param name="e"> The eventargument zero and enpty</param>
@@ -1395,7 +1392,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
 
         /// <summary>
-        /// Event for ButtonTaskTool 
+        /// Event for ButtonTool 
         /// </summary>
         public event EventHandler ToolClick;
 
@@ -1420,7 +1417,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
 
         /// <summary>
-        /// Event for ButtonTaskWorkObject
+        /// Event for ButtonWorkObject
         /// </summary>
         public event EventHandler WorkObjectClick;
 

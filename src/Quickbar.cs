@@ -82,7 +82,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try{
 				// Widen the bar to the option panel plus the button column, then move it again
-
 				Width = _optionUI.Width + DRAVEVIO.Robotics.Tps.Controls.Quickbar.DEFAULT_WIDTH;
 				// The bar follows the option panel's height too, as in ShowOption.
 				Height = _optionUI.Height;
@@ -154,7 +153,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try{
 				int yLoc = 0; // Y - Position on buttonbar
-
 				// Buttons stack top to bottom: each new one starts at the Bottom of the last added
 				// control, so the order of calls sets the order on screen.
 				if(_pnlButtons.Controls.Count > 0) {
@@ -206,7 +204,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				this.Controls.Add(_optionUI);
 
 				// Widen the bar to the option panel plus the button column, then move it again
-
 				this.Width = _optionUI.Width + DRAVEVIO.Robotics.Tps.Controls.Quickbar.DEFAULT_WIDTH;
 				// The bar takes the option panel's height, which can be taller or shorter than the
 				// button column.

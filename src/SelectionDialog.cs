@@ -19,29 +19,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
    
 	internal class SelectionDialogBase : TpsControl
 	{
-		private EventHandler _closed;
-		
 		protected DRAVEVIO.Robotics.Tps.Resources.TpsResourceManager _tpsRM;
 		private TpsCtrlCloseButton _tpsCtrlCloseButton;
 		private DialogBorder _dialogBorder;
 		protected object _returnResult;
 		protected DialogResult _dialogResult;
 
-		public event EventHandler Closed
-		{
-			// Adding and removing handlers is synchronized on the instance, so concurrent
-			// subscribers do not lose each other's handlers.
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add
-			{
-				this._closed = (EventHandler) System.Delegate.Combine(this._closed, value);
-			}
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove
-			{
-				this._closed = (EventHandler) System.Delegate.Remove(this._closed, value);
-			}
-		}
+		public event EventHandler Closed;
 		public SelectionDialogBase()
 		{
 			try
@@ -131,9 +115,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				Parent = null;
 			}
 
-			if (_closed != null)
+			if (Closed != null)
 			{
-				_closed(this, System.EventArgs.Empty);
+				Closed(this, System.EventArgs.Empty);
 			}
 		}
 
@@ -436,14 +420,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					button.Hide();
 					button.Valid = false;
 				}
-				JogButton button2;
+				JogButton modeButton;
 				foreach(MotionModeType mode in motionModes)
 				{
-					button2 = this.GetButton(mode);
-					if (button2 != null)
+					modeButton = this.GetButton(mode);
+					if (modeButton != null)
 					{
-						button2.Show();
-						button2.Valid = true;
+						modeButton.Show();
+						modeButton.Valid = true;
 					}
 				} //lint !e1570
 				// The width is recalculated from the new valid count, and the buttons are laid out

@@ -260,7 +260,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 ExceptionHelp.GenerateException(this, "_createControls", exc);
             }
-        } // createControls END
+        } // _createControls END
 
         private void InitializeComponent() {
         }

@@ -54,7 +54,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
 
         // Getter and Setter for the IncrementalMode property
-
         public IncrementalModeType IncrementalMode
         {
             get { return _incrementalModeType; }

@@ -198,7 +198,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					if( mouseIn != _mouseIn )
 					{
 						_mouseIn = mouseIn;
-
 						Invalidate();
 					}
 				}

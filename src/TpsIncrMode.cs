@@ -152,7 +152,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				// Calculate the coordinates for the arrow of the option ui, need to be a little tricky here...
 				int arrow_midy = senderBounds.Y + sender.Height / 2 - QuickB.Top;
 
-
 				// Create quickformbar info
 				DRAVEVIO.Robotics.Tps.Controls.TpsQuickSetBase.TpsQuickBarInfo barInfo =
 					new DRAVEVIO.Robotics.Tps.Controls.TpsQuickSetBase.TpsQuickBarInfo(

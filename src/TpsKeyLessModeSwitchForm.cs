@@ -579,8 +579,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// are allowed. Text that does not parse is caught below and reported as a rejected
 				// PIN.
 				if (pinTxt != null && pinTxt.Length == 4) {
-					// Four decimal digits always fit in a uint, so only FormatException can arise
-					// here; input with a sign or spaces makes the method return false.
+					// uint.Parse also takes a leading "+" and surrounding spaces, so "+123" and
+					// " 123" pass; a negative value such as "-123" throws OverflowException, which
+					// is not caught here.
 					pinCode = uint.Parse(pinTxt);
 					return true;
 				}

@@ -384,7 +384,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					if (this.Button != null)
 					{
-
 						((TpsCtrlPicButtonEx)(this.Button)).UpImage = base.UpImage;
 						((TpsCtrlPicButtonEx)(this.Button)).DownImage = base.DownImage;
 					}

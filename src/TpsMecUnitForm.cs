@@ -58,7 +58,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		private Jogging _dclJogging;
 		private Controller _dclController;
 		private DRAVEVIO.Robotics.Dcl.Motion.TpsCoordMechUnits _mecCoord;
-		private System.Windows.Forms.Timer tm;
+		private System.Windows.Forms.Timer _blinkTimer;
 
 
 		private TpsControl _tpsUserControlActiveDialog;
@@ -169,11 +169,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		#endregion 
 
 		#region IPendingEventHandlerObjects
-		/// <summary>
-		/// AddPendingObject, add an object to the LIST
-		/// </summary>
-		/// <param name="obj">The object to add.</param>
-		/// 
+		// Guards _pendingObjects.
 		private System.Object _lockPendingObjects = new System.Object();
 
 		/// <summary>
@@ -225,7 +221,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				//	Init the member variables
 				this._dataBrowser = new DRAVEVIO.Robotics.Dcl.Rapid.RapidDataBrowser();
 				this._mecCoord = mecCoord;
-				this.tm = timer;
+				this._blinkTimer = timer;
 				this._panels = new ArrayList();
 
 				this._rapid = new DRAVEVIO.Robotics.Dcl.Rapid.Rapid();
@@ -633,7 +629,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					((PanelMechUnit)this._panels[this._panels.Count - 1]).MovePanelRightButtonVisible = false;
 
 					// Ensure that active mechunit is visible before showing any mechunit list
-					this.EnsureAciveMechUnitVisibleAtStartup();
+					this.EnsureActiveMechUnitVisibleAtStartup();
 
 				}
 
@@ -828,8 +824,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			get
 			{
-				bool open = (this._tpsUserControlActiveDialog != null);
-				return open;
+				return this._tpsUserControlActiveDialog != null;
 			}
 		}
 
@@ -893,8 +888,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 			try
 			{
-				DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo mechUnit = this._dclJogging.ActiveMechUnit;
-				return mechUnit;
+				return this._dclJogging.ActiveMechUnit;
 			}
 			catch (DRAVEVIO.Robotics.GeneralException gex)
 			{
@@ -914,11 +908,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 			try
 			{
-				DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo _activeMechUnit = this._dclJogging.ActiveMechUnit;
+				DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo activeMechUnit = this._dclJogging.ActiveMechUnit;
 
 				foreach (PanelMechUnit panel in this._panels)
 				{
-					if (panel.MechUnitInfo.Url == _activeMechUnit.Url)
+					if (panel.MechUnitInfo.Url == activeMechUnit.Url)
 					{
 						return panel;
 					}
@@ -937,20 +931,20 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 		}
 
-		private void _DrawLineAndErasePrev(DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo ctrlPrev, DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo ctrlCur)
+		private void _DrawLineAndErasePrev(DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo prevMechUnit, DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo curMechUnit)
 		{
 			const string SRCFUNC = "_DrawLineAndErasePrev";
 			try
 			{
 				// An empty MechUnitInfo has a null Name, and then there is no line to draw or
 				// erase.
-				if (ctrlPrev.Name != null)
+				if (prevMechUnit.Name != null)
 				{
-					this._ConnectButton(ctrlPrev, this.BackColor);
+					this._ConnectButton(prevMechUnit, this.BackColor);
 				}
-				if (ctrlCur.Name != null)
+				if (curMechUnit.Name != null)
 				{
-					this._ConnectButton(ctrlCur, this.BorderColor);
+					this._ConnectButton(curMechUnit, this.BorderColor);
 				}
 				//Invalidate rightborderhole
 				DrawBorderHole();
@@ -1002,13 +996,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 		}
 
-		private void _ConnectButton(DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo mechunit, Color color)
+		private void _ConnectButton(DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo mechUnitInfo, Color color)
 		{
 			try
 			{
-				Point[] points = null;
-
-				Point conn = this.ConnectionPoint(mechunit);
+				Point conn = this.ConnectionPoint(mechUnitInfo);
 				conn.X = conn.X + this._panelMechUnits.Left;
 				conn.Y = conn.Y + this._panelMechUnits.Top;
 
@@ -1022,8 +1014,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				Point p1thick4 = new Point(p1thick3.X, this._tpsQuickBarInfo.QBarConnectY);	    	// From last point, down to the quick bar connection
 				Point p1thick5 = new Point(this.Width, p1thick4.Y);									// Finished end point
 
-                Point[] pCollection = {p1thick, p1thick2, p1thick3, p1thick4, p1thick5};
-                points = pCollection;
+                Point[] points = {p1thick, p1thick2, p1thick3, p1thick4, p1thick5};
 
 				this.DrawLine(color, points);
 
@@ -1538,11 +1529,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// Remember the old active unit, so the ActiveMechUnit setter can erase its line
 				// before drawing the new one.
 				this._prevMechUnit = this.ActiveMechUnit;
-				DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo newMechUnit = mechUnitInfo;
 				this.ActiveMechUnit = this._dclJogging.ActiveMechUnit;
 				// The panel refreshed is the one for the unit passed in, which may differ from the
 				// active unit.
-				PanelMechUnit panel = this.GetPanelMechUnit(newMechUnit);
+				PanelMechUnit panel = this.GetPanelMechUnit(mechUnitInfo);
 				DRAVEVIO.Robotics.Dcl.Motion.MechUnit mechUnit = GetMechUnit(panel.MechUnitInfo);
 				panel.UpdateAll(mechUnit.MotionMode, mechUnit.CoordSystem, mechUnit.ActiveWorkObjectName, mechUnit.ActiveToolName);
 			}
@@ -1564,22 +1554,20 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		/// <summary>
 		/// Gets the connection point in the caption.
 		/// </summary>
-		/// <param name="mechunit">MechUnit.</param>
+		/// <param name="mechUnitInfo">MechUnit.</param>
 		/// <returns>Connectionpoint.</returns>
-		public System.Drawing.Point ConnectionPoint(DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo mechunit)
+		public System.Drawing.Point ConnectionPoint(DRAVEVIO.Robotics.Dcl.Motion.MechUnitInfo mechUnitInfo)
 		{
 			const string SRCFUNC = "ConnectionPoint";
 			try
 			{
-				PanelMechUnit mechUnit = this.GetPanelMechUnit(mechunit);
+				PanelMechUnit panel = this.GetPanelMechUnit(mechUnitInfo);
 
 				// Panel-local connection point, translated through the panel's position and the
 				// strip's scroll offset. _ConnectButton then adds the outer panel's offset.
-				Point connectionPoint = new Point(
-					mechUnit.ConnectionPoint.X + mechUnit.Left + this._mrsCtrlMechUnits.Left,
-					mechUnit.ConnectionPoint.Y + mechUnit.Top + this._mrsCtrlMechUnits.Top);
-
-				return connectionPoint;
+				return new Point(
+					panel.ConnectionPoint.X + panel.Left + this._mrsCtrlMechUnits.Left,
+					panel.ConnectionPoint.Y + panel.Top + this._mrsCtrlMechUnits.Top);
 			}
 			catch (System.Exception ex)
 			{
@@ -1636,7 +1624,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				}
 
 				// Enable blinking only if more than one coordinated mech unit
-				this.tm.Enabled = (!this._dclJogging.CoordinationExist ? false : coordinationExist);
+				this._blinkTimer.Enabled = this._dclJogging.CoordinationExist && coordinationExist;
 
 				// send coordination indication info to other controls
 				this.OnTimerEnabledChanged(this, EventArgs.Empty);
@@ -1764,7 +1752,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
         }
 
-        private void _updateViewOnExeStop(object ss, EventArgs e)
+        private void _updateViewOnExeStop(object sender, EventArgs e)
         {
             try
             {
@@ -2223,18 +2211,18 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			bool reqMaster = false;
 			DRAVEVIO.Robotics.Controllers.RapidDomain.CoordinateSystemType oldCoordSys, newCoordSys = DRAVEVIO.Robotics.Controllers.RapidDomain.CoordinateSystemType.World;
 
-			CoordinateSystemSelection utcs = sender as CoordinateSystemSelection;
+			CoordinateSystemSelection coordSystemSelection = sender as CoordinateSystemSelection;
 
 			try
 			{
-				if (utcs != null)
+				if (coordSystemSelection != null)
 				{
-					if (utcs.DialogResult == DialogResult.OK)
+					if (coordSystemSelection.DialogResult == DialogResult.OK)
 					{
 						DRAVEVIO.Robotics.Dcl.Motion.MechUnit mechUnit = GetMechUnit(this._panelMechUnitSelection.MechUnitInfo);
 
 						oldCoordSys = mechUnit.CoordSystem;
-						newCoordSys = (DRAVEVIO.Robotics.Controllers.RapidDomain.CoordinateSystemType)utcs.ReturnResult;
+						newCoordSys = (DRAVEVIO.Robotics.Controllers.RapidDomain.CoordinateSystemType)coordSystemSelection.ReturnResult;
 
 						if (oldCoordSys != newCoordSys)
 						{
@@ -2246,8 +2234,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						}
 					}
 
-					utcs.Dispose();
-					utcs = null;
+					coordSystemSelection.Dispose();
+					coordSystemSelection = null;
 				}
 				this.TpsUserControlActiveDialog_Closed(sender, e);
 
@@ -2256,9 +2244,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 			catch (DRAVEVIO.Robotics.GeneralException gex)
 			{
-				if (utcs != null)
+				if (coordSystemSelection != null)
 				{
-					utcs.Dispose();
+					coordSystemSelection.Dispose();
 				}
 				this.TpsUserControlActiveDialog_Closed(sender, e);
 
@@ -2292,8 +2280,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			if (this._mode == TpsQuickFormModes.Small)
 			{
-				// 250 is the same value as SmallWidth.
-				this.Width = 250;
+				this.Width = SmallWidth;
 				this.Invalidate();
 			}
 		}
@@ -2536,7 +2523,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 		}
 
-		private void EnsureAciveMechUnitVisibleAtStartup()
+		private void EnsureActiveMechUnitVisibleAtStartup()
 		{
 			const string SRCFUNC = "EnsureAciveMechUnitVisible";
 

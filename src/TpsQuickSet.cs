@@ -99,8 +99,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             try
             {
-                // These collections are created before any install phase, so Uninstall, Dispose
-                // and the button loops can iterate them without null checks.
+                // These collections are created before any install phase, so Dispose and the
+                // button loops can iterate them without null checks.
                 _tpsQuickObjects = new ArrayList();
                 _imageAttribute = new ImageAttributes();
                 // Magenta pixels become transparent in every image drawn through this attribute.
@@ -255,7 +255,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                             // NoOfAxis is read only to make the active unit throw now, while the
                             // missing-unit case can still be caught and turned into a null
                             // _dclJogging.
-                            int l = _dclJogging.ActiveMechUnit.NoOfAxis;
+                            int noOfAxis = _dclJogging.ActiveMechUnit.NoOfAxis;
                         }
                         catch (GeneralException e)
                         {
@@ -361,14 +361,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// </summary>
         private bool GetHoldToRunStatus()
         {
-            bool HoldToRunStatus = false;
+            bool holdToRun = false;
             try
             {
                 string holdToRunStatus = string.Empty;
                 _dclCfg.ReadData(DclBase.ControllerUrl + "/CONFIG/SYS/MASTER_BOOL/HoldToRun/Select", out holdToRunStatus);
                 if (holdToRunStatus == "TRUE")
                 {
-                    HoldToRunStatus = true;
+                    holdToRun = true;
                 }
             }
             catch (GeneralException ge)
@@ -382,7 +382,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 ExceptionHelp.ReThrowException(this, "GetHoldToRunStatus", ex);
             }
-            return HoldToRunStatus;
+            return holdToRun;
         }
 
         /// <summary>
@@ -858,17 +858,17 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 TpsQuickObject obj;
-                int clickedButton = _quickBar._pnlButtons.Controls.IndexOf((Control)sender);
+                int clickedIndex = _quickBar._pnlButtons.Controls.IndexOf((Control)sender);
 
                 _CloseActiveQuickForm();
 
                 // Is it another quickset form to display?
-                if (clickedButton != _activeIndex)
+                if (clickedIndex != _activeIndex)
                 {
-                    obj = (TpsQuickObject)_tpsQuickObjects[clickedButton];
+                    obj = (TpsQuickObject)_tpsQuickObjects[clickedIndex];
                     TpsQuickSetBase form = obj.CreateOption((Control)sender, _quickBar);
                     _quickBar.ShowOption(form);
-                    _activeIndex = clickedButton;
+                    _activeIndex = clickedIndex;
                 }
                 else
                 {
@@ -1031,7 +1031,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 if (_state != StateType.Uninitialized)
                 {
                     // default position for the RAPID execution modes
-                    Rectangle destRectangle3 = new Rectangle(5, QuickSetHeight - 26, 26, 23);
+                    Rectangle stepModeRect = new Rectangle(5, QuickSetHeight - 26, 26, 23);
 
                     if (_mode != OperatingModeType.Automatic)
                     {
@@ -1040,8 +1040,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                         float mechUnitStringStart = 0;
 
-                        Rectangle destRectangle1;
-                        Rectangle destRectangle2;
+                        Rectangle motionModeRect;
+                        Rectangle incrementRect;
 
                         sizeMechanicalUnitName = e.Graphics.MeasureString(mechanicalUnitName, _font);
                         truncatedMechUnitName = truncateSingleString(mechanicalUnitName, "...", _font, e.Graphics, Width);
@@ -1052,35 +1052,35 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         // In forward-step execution there is no step icon, so the two icons shift
                         // left. The increment icon starts at 55 instead of 58, and the mode icon
                         // at 10 instead of 31.
-                        destRectangle1 = Rapid.ExecutionMode != ExecutionMode.StepForward ?
+                        motionModeRect = Rapid.ExecutionMode != ExecutionMode.StepForward ?
                                          new Rectangle(31, QuickSetHeight - 26, 26, 23) :
                                          new Rectangle(10, QuickSetHeight - 26, 26, 23);
-                        destRectangle2 = Rapid.ExecutionMode != ExecutionMode.StepForward ? 
+                        incrementRect = Rapid.ExecutionMode != ExecutionMode.StepForward ? 
                                          new Rectangle(58, QuickSetHeight - 26, 26, 23) : 
                                          new Rectangle(55, QuickSetHeight - 26, 26, 23);
 
                         if (Pressed)
                         {
                             e.Graphics.DrawString(truncatedMechUnitName, _font, _brushInverted, mechUnitStringStart, (20f - sizeMechanicalUnitName.Height) / 2);
-                            e.Graphics.DrawImage(_imgMotionMode, destRectangle1, 0, 0, _imgMotionMode.Width, _imgMotionMode.Height, GraphicsUnit.Pixel, _imageAttribute);
-                            e.Graphics.DrawImage(_imgIncrement, destRectangle2, 0, 0, _imgIncrement.Width, _imgIncrement.Height, GraphicsUnit.Pixel, _imageAttribute);
+                            e.Graphics.DrawImage(_imgMotionMode, motionModeRect, 0, 0, _imgMotionMode.Width, _imgMotionMode.Height, GraphicsUnit.Pixel, _imageAttribute);
+                            e.Graphics.DrawImage(_imgIncrement, incrementRect, 0, 0, _imgIncrement.Width, _imgIncrement.Height, GraphicsUnit.Pixel, _imageAttribute);
                         }
                         else
                         {
                             e.Graphics.DrawString(truncatedMechUnitName, _font, _brush, mechUnitStringStart, (20f - sizeMechanicalUnitName.Height) / 2);
-                            e.Graphics.DrawImage(_imgMotionMode, destRectangle1, 0, 0, _imgMotionMode.Width, _imgMotionMode.Height, GraphicsUnit.Pixel, _imageAttribute);
-                            e.Graphics.DrawImage(_imgIncrement, destRectangle2, 0, 0, _imgIncrement.Width, _imgIncrement.Height, GraphicsUnit.Pixel, _imageAttribute);
+                            e.Graphics.DrawImage(_imgMotionMode, motionModeRect, 0, 0, _imgMotionMode.Width, _imgMotionMode.Height, GraphicsUnit.Pixel, _imageAttribute);
+                            e.Graphics.DrawImage(_imgIncrement, incrementRect, 0, 0, _imgIncrement.Width, _imgIncrement.Height, GraphicsUnit.Pixel, _imageAttribute);
                         }
                     }
                     else
                     {
-                        Rectangle destRectangle4 = new Rectangle(ClientRectangle.X, ClientRectangle.Y, _image.Width, _image.Height);
-                        e.Graphics.DrawImage(_image, destRectangle4, 0, 0, _image.Width, _image.Height, GraphicsUnit.Pixel, _imageAttribute);
+                        Rectangle imageRect = new Rectangle(ClientRectangle.X, ClientRectangle.Y, _image.Width, _image.Height);
+                        e.Graphics.DrawImage(_image, imageRect, 0, 0, _image.Width, _image.Height, GraphicsUnit.Pixel, _imageAttribute);
                     }
 
                     if (Rapid.ExecutionMode != ExecutionMode.StepForward)
                     {
-                        e.Graphics.DrawImage(_imgStepMode, destRectangle3, 0, 0, _imgStepMode.Width, _imgStepMode.Height, GraphicsUnit.Pixel, _imageAttribute);
+                        e.Graphics.DrawImage(_imgStepMode, stepModeRect, 0, 0, _imgStepMode.Width, _imgStepMode.Height, GraphicsUnit.Pixel, _imageAttribute);
                     }
                 }
             }
@@ -1106,7 +1106,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 width -= 10; // the left border of the button plus a potentially missing last character
                 if (g.MeasureString(s, f).Width <= width)
                 {
-                    truncateString = (s);
+                    truncateString = s;
                 }
                 else
                 {
@@ -1119,7 +1119,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         charToTry = s.Length;
                     }
 
-                    truncateString = (s);
+                    truncateString = s;
                     // guessed too short?  
                     if (g.MeasureString(s.Substring(0, charToTry) + endString, f).Width < width)
                     {
@@ -1127,7 +1127,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         {
                             if (g.MeasureString(s.Substring(0, i) + endString, f).Width > width) // add a char til no longer fit
                             {
-                                truncateString = (s.Substring(0, i - 1) + endString);
+                                truncateString = s.Substring(0, i - 1) + endString;
                                 break;
                             }
                         }
@@ -1139,7 +1139,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         {
                             if (g.MeasureString(s.Substring(0, i) + endString, f).Width < width) // delete a char til it fits
                             {
-                                truncateString = (s.Substring(0, i + 1) + endString);
+                                truncateString = s.Substring(0, i + 1) + endString;
                                 break;
                             }
                         }
@@ -1258,7 +1258,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 Point p = PointToScreen(new Point(0, 0));
 
-                return new Point(_quickBar.GetLeftPos(), p.Y - 385 - 1);
+                return new Point(_quickBar.GetLeftPos(), p.Y - Quickbar.DEFAULT_HEIGHT - 1);
             }
             catch (Exception e)
             {
@@ -1407,7 +1407,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                             _dclController.RequestMaster(MastershipResource.Edit);
                                             lockedMastership = true;
                                             // toggleMechs is set false at install and nothing
-                                            // shown sets it true, so the else branch cycles
+                                            // sets it true, so the else branch cycles
                                             // through mechs in order. Example with three units:
                                             // index 2 goes to 3, which wraps back to 0.
                                             if (toggleMechs)
@@ -1428,7 +1428,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                         }
                                         catch (GeneralException ge)
                                         {
-                                            if (((GeneralException)ge).HResult != (int)DclControllerError.NotMaster)
+                                            if (ge.HResult != (int)DclControllerError.NotMaster)
                                             {
                                                 ExceptionHelp.TraceHandledSystemExceptions(this, "OnTafReflectorMessage",
                                                                                            ge);
@@ -1496,7 +1496,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                     }
                                     catch (GeneralException ge)
                                     {
-                                        if (((GeneralException)ge).HResult != (int)DclControllerError.NotMaster)
+                                        if (ge.HResult != (int)DclControllerError.NotMaster)
                                         {
                                             ExceptionHelp.TraceHandledSystemExceptions(this, "OnTafReflectorMessage",
                                                                                        ge);
@@ -1552,7 +1552,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                     }
                                     catch (GeneralException ge)
                                     {
-                                        if (((GeneralException)ge).HResult != (int)DclControllerError.NotMaster)
+                                        if (ge.HResult != (int)DclControllerError.NotMaster)
                                         {
                                             ExceptionHelp.TraceHandledSystemExceptions(this, "OnTafReflectorMessage",
                                                                                        ge);
@@ -1591,7 +1591,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                     }
                                     catch (GeneralException ge)
                                     {
-                                        if (((GeneralException)ge).HResult != (int)DclControllerError.NotMaster)
+                                        if (ge.HResult != (int)DclControllerError.NotMaster)
                                         {
                                             ExceptionHelp.TraceHandledSystemExceptions(this, "OnTafReflectorMessage",
                                                                                        ge);
@@ -1668,7 +1668,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 }
                 catch (GeneralException ge)
                 {
-                    if (((GeneralException)ge).HResult != (int)DclControllerError.NotMaster)
+                    if (ge.HResult != (int)DclControllerError.NotMaster)
                     {
                         ExceptionHelp.TraceHandledSystemExceptions(this, "OnIncrementalModeChangeUI", ge);
                     }

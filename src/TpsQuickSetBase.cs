@@ -122,7 +122,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       }
     }
     #endregion
-    #region Enum : TpsQuicFormModes : enum quick form size = (large,small)
+    #region Enum : TpsQuickFormModes : enum quick form size = (large,small)
     public enum TpsQuickFormModes
     {
       Large,
@@ -142,7 +142,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     protected const int LARGE_WIDTH = 570;
     protected const int SMALL_WIDTH = 250;
     // Width of one column, and (Width_QuickSetSmall) x where the right column starts in the Large layout.
-
     protected const int Width_Col = SMALL_WIDTH;
     protected const int Width_QuickSetSmall = LARGE_WIDTH - SMALL_WIDTH;
     private TpsQuickFormModes _mode = TpsQuickFormModes.Small;
@@ -226,7 +225,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     #region Public Methods
 
     /// <summary>
-    /// Sets the width of the right border. Default: 10
+    /// Gets the width of the right border (always 10).
     /// </summary>
     public int RightBorderOffset
     {
@@ -236,7 +235,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       }
     }
     /// <summary>
-    /// Sets the hight of the bottom border. Default: 20
+    /// Gets the y of the bottom edge of the Small/Large button, or 8 when it is hidden.
     /// </summary>
     public int BottomBorderOffset
     {
@@ -259,7 +258,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       }
     }
     /// <summary>
-    /// Sets the hight of the top border. Default: 20
+    /// Gets the y of the bottom edge of the right caption.
     /// </summary>
     public int TopBorderOffset
     {
@@ -267,7 +266,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       {
         try
         { // No offset is needed due to the "form caption".
-          // Example: a caption at Top 8 with Height 20 gives 28; OnPaint can change the height.
+          // Example: a caption at Top 8 with Height 20 gives 28.
           return _lblRightCaption.Top + _lblRightCaption.Height;
         }
         catch (Exception ex)
@@ -804,7 +803,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       }
     }
     /// <summary>
-    /// Draw a hole in the border of size 2x2 pixels
+    /// Draws a 10-pixel gap in the right border where the panel meets the quick bar.
     /// </summary>
     public void DrawBorderHole()
     {

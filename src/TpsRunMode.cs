@@ -17,7 +17,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls  {
 			public class TpsRunMode : TpsQuickObject
 			{
 				private TpsResourceManager _tpsRM;
-
 				private Rapid  _dclRapid;
 				private Controller _dclController;
 				private TpsRunModeForm     _qfrm;

@@ -15,7 +15,7 @@ using DRAVEVIO.Robotics.TpsLib.TextMenus;
 namespace DRAVEVIO.Robotics.Tps.Controls
 {
 	/// <summary>
-	/// Summary description for SpeedForm.
+	/// Quick-set form that shows and changes the speed ratio.
 	/// </summary>
 	public class TpsSpeedForm : TpsQuickSetBase
 	{
@@ -79,7 +79,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// - draw a line between then current percent and the select button
 				_DrawLine();
 
-				// NT3.0
 				// - set up this controls events to deal with speed/operating mode changes
 				_dclController.SpeedRatioChange += new SpeedChangeHandler(_dclController_SpeedRatioChange);
 				// Both handlers are removed in Dispose. Otherwise the controller would keep
@@ -151,7 +150,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						_cmd100 = null;
 					}
 
-					// NT3.0
 					_dclController.SpeedRatioChange -= new SpeedChangeHandler(_dclController_SpeedRatioChange);
 					// Unsubscribing happens whether or not disposing is true, so controller events
 					// stop reaching this form on either path.
@@ -221,7 +219,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// 4th line
 				y = TopBorderOffset + (int) (3.5 * gapLine) - heightButton/2;
 				// Four buttons share one row. With gapButton 2 and integer division, the gaps
-				// between them come out as 2, 1 and 2 pixels, and the row stays symmetric about
+				// between them come out as 1, 2 and 1 pixels, and the row stays symmetric about
 				// centerX.
 				_cmd0.Location = new Point(centerX - 2*widthButton - gapButton, y);
 				_cmd25.Location = new Point(centerX -   widthButton - gapButton/2, y);
@@ -244,14 +242,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				#region No Change Speed Grant
 				// The 'No Change Speed Grant'
 				_noGrant = new System.Windows.Forms.TextBox();
-				// NT3.0 - Bring back the native windows form TextBox's behaviors
+				// Bring back the native windows form TextBox's behaviors
 				//         Different translations have different word counts and ends in different locations 
 				//         resulting in some translations to have only 3 lines of text before having to scroll
 				//         TpsCtrlTextBox do not support the multiline properly...
 				//         (physical blank lines appear between the paragraphs even with the value 0 for the spacing)
 
-				_noGrant.Multiline = true;			// NT3.0 - Reinstated with this property
-				_noGrant.WordWrap = true;			// NT3.0 - Reinstated with this property
+				_noGrant.Multiline = true;
+				_noGrant.WordWrap = true;
 				_noGrant.ReadOnly = true;
 				_noGrant.Font = TpsFont.Font12b;
 				_noGrant.BackColor = this.BackColor;
@@ -591,7 +589,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		}
 
 		/// <summary>
-		/// NT3.0
 		/// Handles the SpeedRatioChange event from outside this class
 		/// such as from other QuickBar button (TpsSpeedSet.cs)
 		/// </summary>
@@ -612,7 +609,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		}
 
 		/// <summary>
-		/// NT3.0
 		/// This is meant for the invoke call
 		/// Update the speed display
 		/// </summary>
@@ -634,7 +630,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		}
 
 		/// <summary>
-		/// NT3.0
 		/// Handles the OperatingModeChange event from outside this class
 		/// If operating mode change when the Speed is 100, we need to disable the speed controls
 		/// </summary>
@@ -656,7 +651,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		}
 
 		/// <summary>
-		/// NT3.0
 		/// Operating Mode Change handle - for use when there is no speed grant
 		/// </summary>
 		/// <param name="sender"></param>

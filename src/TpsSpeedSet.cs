@@ -86,7 +86,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// top. For example, screen Y 200, height 60 and QuickB.Top 50 give 180.
 				int qbarY = qsButtonRect.Y + sender.Height / 2 - QuickB.Top;
 				TpsQuickSetBase.TpsQuickBarInfo qbarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qbarY, 
-
 																QuickB.Left, QuickB.Top, 384);
 
 				// create a speed form

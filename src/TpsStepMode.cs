@@ -124,7 +124,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				int qbarY = qsButtonRect.Y + sender.Height / 2 - QuickB.Top;
 				TpsQuickSetBase.TpsQuickBarInfo qbarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qbarY, 
-
 					QuickB.Left, QuickB.Top, 384);
 
 				// Previously having quick set buttons was handle by "a singleton quickset form shared
@@ -138,7 +137,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				// The layout logic of a QuickBar form (The slide-out menu buttons for StepIn, Goto..etc) requires
 				// the calling button (StepIn/Goto) which is stored in the TpsQuickSetBase.QuickBarButton property 
-
 				// This is then used to locate current button.Y location and place the 
 				// QuickBar slideout menu at appropriate location.
 

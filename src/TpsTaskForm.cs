@@ -513,7 +513,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
-				// Bug 34752 Scrolling in Main=>program run=>task selection
+				// Keep the scroll position across the reload.
 				int topItemIndex = _listView.TopItemIndex;
 				_listView.Items.Clear();
 				_loadListView();
@@ -750,7 +750,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					paramTaskSelectionState = TaskSelectionState.UserSelectable;
 					// prevChecked holds the value to restore if the request fails.
-					prevChecked = true;	// in case of failure, lw.selectedItem.Checked will be restored to the previous state before the call was initiated.
+					prevChecked = true;
 				}
 
 				// masterRequested is set only after mastership is obtained, so the finally block
@@ -847,8 +847,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
-				DRAVEVIO.Robotics.Dcl.Controller.OperatingModeTypeArgs mode;
-				mode = (DRAVEVIO.Robotics.Dcl.Controller.OperatingModeTypeArgs)data;
+				DRAVEVIO.Robotics.Dcl.Controller.OperatingModeTypeArgs mode = (DRAVEVIO.Robotics.Dcl.Controller.OperatingModeTypeArgs)data;
 				// Entering AUTO reloads the whole list; other modes only reapply the enable rules.
 				if (mode.OperatingMode == DRAVEVIO.Robotics.Dcl.Controller.OperatingModeType.AUTO)
 				{
@@ -883,7 +882,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				if (_pendingObjects == null)
 					_pendingObjects = new ArrayList();
 				_pendingObjects.Add(obj);
-			};
+			}
 		}
 		void IPendingEventHandlerObjects.RemovePendingObject(object obj)
 		{
@@ -892,7 +891,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				// Removing before anything was added does nothing.
 				if (_pendingObjects != null)
 					_pendingObjects.Remove(obj);
-			};
+			}
 		}
 		#endregion
 		#endregion Methods
