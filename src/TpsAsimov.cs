@@ -91,8 +91,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         // Vertical centre of the button, relative to the quick bar's top
         int qbarY = (r.Y + sender.Height / 2) - QuickB.Top;
         // Pass the offset and the bar position to the quick bar info
-        TpsQuickSetBase.TpsQuickBarInfo tpsQuickBarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qbarY,
- QuickB.Left, QuickB.Top, 384);
+        TpsQuickSetBase.TpsQuickBarInfo tpsQuickBarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qbarY, QuickB.Left, QuickB.Top, 384);
         // The panel opens in Small mode with a height of 384, matching the fixed height in
         // TpsQuickSetBase.
         _qfrm = new TpsAsimovForm(_dclController, TpsQuickSetBase.TpsQuickFormModes.Small, tpsQuickBarInfo);

@@ -35,11 +35,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 _dclController.OperatingModeChange
                     += new Controller.OperatingModeChangeHandler(OnOperatingModeChange);
             }
-            catch (GeneralException dclGeneralException
-)
+            catch (GeneralException dclGeneralException)
             {
-                ExceptionHelp.ReThrowException(this, "TpsKeyLessModeSwitch", dclGeneralException
-);
+                ExceptionHelp.ReThrowException(this, "TpsKeyLessModeSwitch", dclGeneralException);
             }
             catch (Exception exc)
             {

@@ -240,16 +240,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				  {
 				    // Set only after RequestMaster has returned, so the finally block releases
 				    // mastership only when it was actually taken.
-				    bool masterRequested
- = false;
+				    bool masterRequested = false;
 				    try 
 				    {
 				      // Request ROBOT mastership when running in auto mode
 				      if (_dclController.OperatingMode == Controller.OperatingModeType.AUTO) 
 				      {
 				        _dclController.RequestMaster(MastershipResource.ROBOT);
-				        masterRequested
- = true;
+				        masterRequested = true;
 				      }
 				      // Outside AUTO the cycle is set without requesting mastership.
 				      _dclRapid.ExecutionCycle = cycle;
@@ -266,8 +264,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				    }
 				    finally 
 				    {
-				      if (masterRequested
-) 
+				      if (masterRequested) 
 				      {
 				        _dclController.ReleaseMaster(MastershipResource.ROBOT);
 				      }

@@ -162,13 +162,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				Point ptLineEndSec = new Point(Width - RightBorderOffset,
 					ptLineEndFirst.Y);
 				Point ptLineEndThird = new Point(ptLineEndSec.X, _tpsQuickBarInfo.QBarConnectY);
-				Point ptLineEndFourth
- = new Point(Width, ptLineEndThird.Y);
+				Point ptLineEndFourth = new Point(Width, ptLineEndThird.Y);
 
 				Point[] pointList;
 				pointList = new Point[4] { ptLineEndFirst, ptLineEndSec,
-					ptLineEndThird, ptLineEndFourth
- };
+					ptLineEndThird, ptLineEndFourth };
 				btn.ConnectionLineColor = color;
 				DrawLine(color, pointList);
 			}
